@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Forms;
+using GalvoZa.PccPlus.UI;
+
+namespace GalvoZa.PccPlus.WinApplication
+{
+	public class Startup
+	{
+		public Startup()
+		{
+		}
+		/// <summary>
+		/// Windows Forms needs a single-threaded apartment for COM-based controls and the
+		/// clipboard.
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{
+
+			// Blocks until the main window closes, then the process exits.
+			Application.Run(new MainWindow());
+		}
+	}
+}

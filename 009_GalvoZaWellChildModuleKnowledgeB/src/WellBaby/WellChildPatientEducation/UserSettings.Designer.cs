@@ -1,0 +1,13 @@
+namespace WellBaby.WellChildPatientEducation {
+    internal sealed class UserSettings
+    {
+        public UserSettings() {
+        }
+
+        private void SettingChangingEventHandler(object sender, System.Configuration.SettingChangingEventArgs e) {
+        }
+
+        private void SettingsSavingEventHandler(object sender, System.ComponentModel.CancelEventArgs e) {
+        }
+    }
+}
