@@ -1,6 +1,6 @@
 using System;
 
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	/// <summary>
 	/// Mutable event payload; both properties are plain strings with no validation.
 	/// </summary>

@@ -1,6 +1,6 @@
 using System;
 
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	/// <summary>
 	/// Changing can be cancelled before a change, and Changed reports the result after it.
 	/// </summary>

@@ -1,6 +1,6 @@
 using System;
 
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	/// <summary>
 	/// Raised after a change; both flags may be true when patient and visit change together.
 	/// </summary>

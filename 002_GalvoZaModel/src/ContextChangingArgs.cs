@@ -1,4 +1,4 @@
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	/// <summary>
 	/// Setting Cancel to true vetoes the pending context change.
 	/// </summary>

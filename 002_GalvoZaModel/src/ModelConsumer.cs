@@ -1,4 +1,4 @@
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	public interface ModelConsumer {
 		/// <summary>
 		/// Write-only setter through which the host hands the session to a plug-in.

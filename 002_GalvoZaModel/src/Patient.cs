@@ -1,6 +1,6 @@
 using System;
 
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	/// <summary>
 	/// Read-only view of a patient; nullable dates may be absent, so callers must check them before
 	/// use.

@@ -1,6 +1,6 @@
 using System;
 
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	/// <summary>
 	/// Mutable event payload holding an event type and free-text details.
 	/// </summary>

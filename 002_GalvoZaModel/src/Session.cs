@@ -1,6 +1,6 @@
 using System;
 
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	public interface Session {
 		Context Context { get; }
 		User User { get; }

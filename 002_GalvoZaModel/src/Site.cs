@@ -1,4 +1,4 @@
-namespace GalvoZa.Model {
+namespace GalvoZa.BMXNet.Model {
 	/// <summary>
 	/// Read-only site identity; only its Ien is exposed here.
 	/// </summary>
