@@ -18,7 +18,7 @@ namespace GARRALIN.WCM.EHR.GrowthCharts
 	[ComVisible(true), Guid("916E390F-CBE4-4fd0-95E0-5C26AA191906")]
 	public class ChartComponent : UserControl, ICSS_PatientEvents, ICSS_EncounterEvents, ICSS_SessionEvents, IEhrEvents, IEhrComponent
 	{
-        Xo.Components.PediatricGrowthChart.Forms.GrowthChartsComponent hostedComponent;
+        GalvoZa.Xo.Components.PediatricGrowthChart.Forms.GrowthChartsComponent hostedComponent;
         private bool _printHRN = false;
 
         /// <summary> 
@@ -65,7 +65,7 @@ namespace GARRALIN.WCM.EHR.GrowthCharts
 
         private void InitializeComponent()
         {
-            this.hostedComponent = new Xo.Components.PediatricGrowthChart.Forms.GrowthChartsComponent();
+            this.hostedComponent = new GalvoZa.Xo.Components.PediatricGrowthChart.Forms.GrowthChartsComponent();
             this.SuspendLayout();
             // 
             // hostedComponent
