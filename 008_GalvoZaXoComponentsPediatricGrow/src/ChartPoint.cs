@@ -1,13 +1,43 @@
 namespace GalvoZa.Xo.Components.PediatricGrowthChart
 {
+	using System;
 	using System.Drawing;
+	using GalvoZa.Xo.Components.PediatricGrowthChart.Charts;
 
 	/// <summary>
-	/// One plotted measurement. RawX holds the measurement caption and RawY the age caption; both
-	/// appear only in the active point's box.
+	/// One plotted measurement. LabelX holds the measurement caption and LabelY the age caption;
+	/// both appear, with the percentile, in the active point's box.
 	/// </summary>
 	public class ChartPoint
 	{
+		/// <summary>
+		/// Places the point on the scale, with x kept inside the scale and y inside the scale's
+		/// range for that x.
+		/// </summary>
+		public ChartPoint(ChartScale scale, double x, double y)
+		{
+			x = scale.ClampX(x);
+			var range = scale.MinMaxYRanges?.GetMinMaxFor(x);
+			y = range == null ? scale.ClampY(y) : Math.Max(range.Item1, Math.Min(range.Item2, y));
+			this._coordinate = scale.CoordinateForValues(x, y);
+		}
+
+		public string Age { get; set; }
+		public string LabelX { get; set; }
+		public string LabelY { get; set; }
+		public string Percentile { get; set; }
+		public ChartPointShape Shape { get; set; }
+
+		/// <summary>
+		/// The table cell; unless a chart sets it, LabelX with the percentile in parentheses.
+		/// </summary>
+		public string GridText
+		{
+			get { return this._gridText ?? (string.IsNullOrEmpty(this.Percentile) ? this.LabelX : this.LabelX + " (" + this.Percentile.Replace("Percentile: ", "") + ")"); }
+			set { this._gridText = value; }
+		}
+		private string _gridText;
+
 		public bool DisplayOnGraph
 		{
 			get { return this._displayOnGraph; }

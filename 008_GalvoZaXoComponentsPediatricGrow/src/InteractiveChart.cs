@@ -7,6 +7,8 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
   using System.Reflection;
   using System.Drawing;
   using System.Drawing.Imaging;
+  using GalvoZa.Xo.Components.PediatricGrowthChart.Charts;
+  using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 
   /// <summary>
   /// Shared base for the growth charts: subclasses fill Points in GeneratePoints, and this class
@@ -30,7 +32,55 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
       set { this._maximumMonthCountToDisplayAsMonths = value; }
     }
 
-    public abstract void GeneratePoints(string[] visitsInfo, string rawData);
+    /// <summary>
+    /// Where the legend is drawn on the background, in its pixels.
+    /// </summary>
+    protected abstract Rectangle LegendRegion { get; set; }
+
+    /// <summary>
+    /// The plot boxes (one scale each) that share the background.
+    /// </summary>
+    protected abstract ChartScale[] SubCharts { get; set; }
+
+    protected abstract void GeneratePoints(string[] visitsInfo, PatientInfo ptInfo);
+
+    /// <summary>
+    /// Legend text for a shape, or null for a shape the chart does not use.
+    /// </summary>
+    protected abstract string LabelForShape(ChartPointShape shape);
+
+    /// <summary>
+    /// LoadBackgroundImage must run first: the points are generated and the legend is drawn onto
+    /// the background, one entry per shape the chart labels.
+    /// </summary>
+    internal void BuildChart(string[] visitData, PatientInfo ptInfo)
+    {
+      this.GeneratePoints(visitData, ptInfo);
+      using (Graphics graphics = Graphics.FromImage(this.BackgroundImage))
+      using (Font font = new Font("Arial", 9))
+      using (Pen pen = new Pen(Brushes.Black, 2))
+      {
+        graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+        graphics.FillRectangle(Brushes.White, this.LegendRegion);
+        graphics.DrawRectangle(Pens.Black, this.LegendRegion);
+        float x = this.LegendRegion.X + 12;
+        float y = this.LegendRegion.Y + this.LegendRegion.Height / 2f;
+        foreach (ChartPointShape shape in Enum.GetValues(typeof(ChartPointShape)))
+        {
+          string label = this.LabelForShape(shape);
+          if (label == null)
+            continue;
+          this.DrawShape(graphics, pen, shape, x, y, 4);
+          graphics.DrawString(label, font, Brushes.Black, x + 8, y - 7);
+          x += 20 + graphics.MeasureString(label, font).Width;
+        }
+      }
+    }
+
+    public string MonthYearString(double monthCount)
+    {
+      return this.MonthYearString((float) monthCount);
+    }
 
     public string MonthYearString(float monthCount)
     {
@@ -104,15 +154,15 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
     }
 
     /// <summary>
-    /// Returns the first point in list order whose centre lies strictly within 3 pixels on both
-    /// axes, or null if none does. DisplayOnGraph is not checked.
+    /// Returns the first displayed point in list order whose centre lies strictly within 3 pixels
+    /// on both axes, or null if none does.
     /// </summary>
     public ChartPoint HitTest(Point aPoint)
     {
       float range = 3;
       foreach (ChartPoint eachPoint in this.Points)
       {
-        if (Math.Abs(eachPoint.Coordinate.X - aPoint.X) < range &&
+        if (eachPoint.DisplayOnGraph && Math.Abs(eachPoint.Coordinate.X - aPoint.X) < range &&
           Math.Abs(eachPoint.Coordinate.Y - aPoint.Y) < range)
           return eachPoint;
       }
@@ -235,7 +285,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
           // other points.
           if (this.ActivePoint != eachPoint)
           {
-            this.DrawCircle(graphics, circlePen, eachPoint.Coordinate.X, eachPoint.Coordinate.Y, 3);
+            this.DrawShape(graphics, circlePen, eachPoint.Shape, eachPoint.Coordinate.X, eachPoint.Coordinate.Y, 3);
           }
         }
       }
@@ -246,26 +296,38 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
         circlePen.Width = 13;
         circlePen.Color = Color.Blue;
         this.FillCircle(graphics, Brushes.Black, this.ActivePoint.Coordinate.X, this.ActivePoint.Coordinate.Y, 4);
-        this.DrawCircle(graphics, circlePen, this.ActivePoint.Coordinate.X, this.ActivePoint.Coordinate.Y, 3);
+        this.DrawShape(graphics, circlePen, this.ActivePoint.Shape, this.ActivePoint.Coordinate.X, this.ActivePoint.Coordinate.Y, 3);
         circlePen.Width = oldPenWidth;
 
         Pen tinyWhitePen = new Pen(Brushes.White, 1);
 
         circlePen.Width = 4;
-        // The caption box is 153 by 45 pixels, placed 25 left of and 75 above the point, with the
-        // age line above the measurement line.
-        graphics.DrawRectangle(circlePen, this.ActivePoint.Coordinate.X - 25, this.ActivePoint.Coordinate.Y - 75, 153, 45);
+        // The caption box is 183 by 62 pixels, placed 25 left of and 92 above the point, with the
+        // age line above the measurement line and the percentile below.
+        graphics.DrawRectangle(circlePen, this.ActivePoint.Coordinate.X - 25, this.ActivePoint.Coordinate.Y - 92, 183, 62);
         // Filling after the 4-pixel border paints over its inner half, so only the outer edge of
         // the border remains visible.
-        graphics.FillRectangle(Brushes.White, this.ActivePoint.Coordinate.X - 25, this.ActivePoint.Coordinate.Y - 75, 153, 45);
-        graphics.DrawString(this.ActivePoint.RawX, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 50);
-        graphics.DrawString(this.ActivePoint.RawY, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 70);
+        graphics.FillRectangle(Brushes.White, this.ActivePoint.Coordinate.X - 25, this.ActivePoint.Coordinate.Y - 92, 183, 62);
+        graphics.DrawString(this.ActivePoint.LabelX, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 69);
+        graphics.DrawString(this.ActivePoint.LabelY, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 87);
+        graphics.DrawString(this.ActivePoint.Percentile, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 51);
       }
     }
 
     protected void DrawCircle(Graphics aGraphics, Pen aPen, float xCenter, float yCenter, float radius)
     {
       aGraphics.DrawEllipse(aPen, xCenter - radius, yCenter - radius, radius * 2, radius * 2);
+    }
+
+    /// <summary>
+    /// A circle, or a triangle of the same size pointing up.
+    /// </summary>
+    protected void DrawShape(Graphics aGraphics, Pen aPen, ChartPointShape shape, float xCenter, float yCenter, float radius)
+    {
+      if (shape == ChartPointShape.Triangle)
+        aGraphics.DrawPolygon(aPen, new[] { new PointF(xCenter, yCenter - radius - 1), new PointF(xCenter + radius + 1, yCenter + radius), new PointF(xCenter - radius - 1, yCenter + radius) });
+      else
+        this.DrawCircle(aGraphics, aPen, xCenter, yCenter, radius);
     }
 
     protected void FillCircle(Graphics aGraphics, Brush aBrush, float xCenter, float yCenter, float radius)

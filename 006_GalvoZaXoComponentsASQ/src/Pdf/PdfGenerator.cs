@@ -3,9 +3,9 @@ using System.Reflection;
 using System.IO;
 using GalvoZa.BMXNet;
 using GalvoZa.BMXNet.Model;
-using PdfSharpWC.Drawing;
-using PdfSharpWC.Pdf;
-using PdfSharpWC.Pdf.IO;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 
 namespace GalvoZa.Xo.Components.ASQ.Pdf
 {
@@ -49,6 +49,8 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
         /// </summary>
         public PdfGenerator()
         {
+            // Text needs the font resolver in place before any XFont is made.
+            LiberationFontResolver.Register();
             // Outfile is the /dev/null of pdfs for this application.
             this.Outfile = Path.GetTempFileName() + TempFileExtension;
 

@@ -68,8 +68,8 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                 {
                     var w = RpmsString.TildePeices(visit);
 
-                    // Visits with fewer than six pieces are skipped.
-                    if (w.Length < 6) continue;
+                    // Visits with fewer than seven pieces are skipped.
+                    if (w.Length < 7) continue;
 
                     // Pieces used: 0 is the date for age in days, 1 is age in months and 2 is
                     // weight in pounds. Piece 4 (foc) is the inch length used as the

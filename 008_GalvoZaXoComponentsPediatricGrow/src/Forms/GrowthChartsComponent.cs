@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using GalvoZa.BMXNet;
 using GalvoZa.BMXNet.Model;
+using GalvoZa.Xo.Components.ASQ.Pdf;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Charts;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
@@ -338,7 +339,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Forms {
             if (pt != null) {
                 StatusText = pt.Label + " " + pt.LabelX + ",  " + pt.LabelY;
                 if (!string.IsNullOrEmpty(pt.Percentile))
-                    StatusText += "\nPercentile: " + pt.Percentile;
+                    StatusText += "\n" + pt.Percentile;
             }
             // The box is repainted only when the highlighted point changes, not on every mouse
             // move.

@@ -29,8 +29,8 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Logging
             _stdoutWriter.AutoFlush = true;
 
             // -1 attaches to the parent process's console, so a Windows Forms process started from
-            // a command prompt can show its output there. The result is ignored.
-            AttachConsole(-1);
+            // a command prompt can show its output there. The result is ignored. Only Windows has it.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT) AttachConsole(-1);
         }
 
         /// <summary>

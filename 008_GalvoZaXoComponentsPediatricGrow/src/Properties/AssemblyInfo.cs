@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests drive the (internal) chart classes directly.
+[assembly: InternalsVisibleTo("WellChild.Tests")]
