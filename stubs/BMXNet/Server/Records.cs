@@ -124,6 +124,7 @@ namespace GalvoZa.BMXNet.Server
 			if (!IsStub)
 				return true;
 			_element.SetAttributeValue("ien", RpmsServer.NextIen(_server.Patients.SelectMany(p => p.Elements("visit"))));
+			RpmsServer.SetWhen(_element, DateTime);
 			_element.SetAttributeValue("stub", null);
 			_server.Save();
 			return true;
