@@ -51,10 +51,9 @@ namespace GalvoZa.Xo.Components.ASQ
             }
 
             string trimmedString = aString.Trim();
-            // Decimal places are counted against the current culture's separator, then the text is
-            // parsed with "." as the separator. With "." as the culture separator, "12.345" has 6
-            // - (2 + 1) = 3 places and returns -2, while "12.5" returns 12.5.
-            string decimalSeparator = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            // Decimal places are counted against ".", the separator the text is parsed with.
+            // "12.345" has 6 - (2 + 1) = 3 places and returns -2, while "12.5" returns 12.5.
+            string decimalSeparator = ".";
             int decimalSeparatorIndex = trimmedString.IndexOf(decimalSeparator);
 
             int decimalPlaceCount;
@@ -76,9 +75,9 @@ namespace GalvoZa.Xo.Components.ASQ
             NumberFormatInfo numberFormat = new System.Globalization.NumberFormatInfo();
             numberFormat.NumberDecimalDigits = 2;
             numberFormat.NumberDecimalSeparator = ".";
-            // NumberStyles.Any also accepts signs, thousands separators, parentheses and currency
-            // symbols, so "-3" parses to -3 rather than -2.
-            bool success = decimal.TryParse(trimmedArg, NumberStyles.Any, numberFormat, out returnValue);
+            // Only digits and a decimal point: signs, thousands separators, parentheses and currency
+            // symbols make the value invalid (-2).
+            bool success = decimal.TryParse(trimmedArg, NumberStyles.AllowDecimalPoint, numberFormat, out returnValue);
             if (success)
             {
                 return returnValue;

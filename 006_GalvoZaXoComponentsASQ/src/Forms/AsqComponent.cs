@@ -9,11 +9,12 @@ using System.Globalization;
 
 using GalvoZa.BMXNet;
 using GalvoZa.BMXNet.Model;
+using GalvoZa.BMXNet.WinForm;
 using GalvoZa.Xo.Components.ASQ.Pdf;
 using System.ComponentModel;
 using System.Reflection;
 using GalvoZa.Xo.Components.ASQ.Forms;
-using GalvoZa.Xo.Components.ASQ.Logging;
+using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 
 namespace GalvoZa.Xo.Components.ASQ.Forms
 {
@@ -634,7 +635,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
 
             string message = "Message:  ";
 
-            if (this.Asq == null)
+            if (this.Asq == null && usemessage == false)
             {
                 message += "Unable to determine valid patient/visit for ASQ testing";
             }
@@ -731,9 +732,8 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
 
                     if (this.UpdateGestationalAge() == DialogResult.Cancel) return;
 
-                    // Refreshes the status text, including the gestational age note, without
-                    // reloading the profile or grid.
-                    UpdateMessageAndMode();
+                    // Refreshes the status text, including the gestational age note.
+                    RefreshAll();
                 }
             }
 

@@ -2,9 +2,9 @@ using System;
 
 using System.IO;
 
-using PdfSharpWC.Pdf;
-using PdfSharpWC.Pdf.IO;
-using PdfSharpWC.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using PdfSharp.Drawing;
 
 namespace GalvoZa.Xo.Components.ASQ.Pdf
 {
@@ -41,10 +41,10 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
                             XGraphics gfx = XGraphics.FromPdfPage(resultPage);
 
                             // Rotate 90 degrees counter-clickwise
-                            gfx.RotateAtTransform(-90, new XPoint(resultPage.Height / 2, resultPage.Width / 2));
+                            gfx.RotateAtTransform(-90, new XPoint(resultPage.Height.Point / 2, resultPage.Width.Point / 2));
 
                             // Find the middle of the paper based on though rotation
-                            gfx.TranslateTransform(0, (resultPage.Width - resultPage.Height) / 2);
+                            gfx.TranslateTransform(0, (resultPage.Width.Point - resultPage.Height.Point) / 2);
 
                             // Put the banner on the page
                             WritePageBanner(gfx, profile);

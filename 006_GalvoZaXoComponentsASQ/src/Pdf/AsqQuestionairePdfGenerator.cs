@@ -1,8 +1,8 @@
 using System;
 using GalvoZa.BMXNet.Model;
-using PdfSharpWC.Drawing;
-using PdfSharpWC.Pdf;
-using PdfSharpWC.Pdf.IO;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using System.Collections.Generic;
 
 
@@ -188,34 +188,13 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
             _black = XBrushes.Black;
 
         private static readonly XFont
-            _fontAgeHeader48 = new XFont(new System.Drawing.Font(
-                 "Times New Roman", 48f,    // em size
-                 System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic,
-             System.Drawing.GraphicsUnit.World)),
-            _fontBanner10 = new XFont(new System.Drawing.Font(
-                "Times New Roman", 10f,    // em size
-                System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic,
-                System.Drawing.GraphicsUnit.World)),
-            _fontPageNumber = new XFont(new System.Drawing.Font(
-                "Times New Roman", 10f,    // em size
-                System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Regular,
-                System.Drawing.GraphicsUnit.World)),
-            _fontTableData11 = new XFont(new System.Drawing.Font(
-                "Arial", 11f,    // em size
-                System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Regular,
-                System.Drawing.GraphicsUnit.World)),
-            _fontTableLabel10 = new XFont(new System.Drawing.Font(
-                "Arial", 10f,    // em size
-                System.Drawing.FontStyle.Regular,
-                System.Drawing.GraphicsUnit.World)),
-            _fontVersion12 = new XFont(new System.Drawing.Font(
-                "Times New Roman", 12f,    // em size
-                System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic,
-                System.Drawing.GraphicsUnit.World)),
-            _fontVersion14 = new XFont(new System.Drawing.Font(
-                "Times New Roman", 14f,    // em size
-                System.Drawing.FontStyle.Bold | System.Drawing.FontStyle.Italic,
-                System.Drawing.GraphicsUnit.World));
+            _fontAgeHeader48 = new XFont("Times New Roman", 48, XFontStyleEx.BoldItalic),
+            _fontBanner10 = new XFont("Times New Roman", 10, XFontStyleEx.BoldItalic),
+            _fontPageNumber = new XFont("Times New Roman", 10, XFontStyleEx.Bold),
+            _fontTableData11 = new XFont("Arial", 11, XFontStyleEx.Bold),
+            _fontTableLabel10 = new XFont("Arial", 10, XFontStyleEx.Regular),
+            _fontVersion12 = new XFont("Times New Roman", 12, XFontStyleEx.BoldItalic),
+            _fontVersion14 = new XFont("Times New Roman", 14, XFontStyleEx.BoldItalic);
 
         // Your XGraphics instance MUST be one created from the page you want to
         // use it on.
