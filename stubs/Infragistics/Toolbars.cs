@@ -122,7 +122,7 @@ namespace Infragistics.Win.UltraWinToolbars
 			foreach (Control c in Controls)
 			{
 				if (!c.Visible && c.Parent != null && c.Parent.Visible) continue;
-				Size pref = c.GetPreferredSize(Size.Empty);
+				Size pref = c.AutoSize ? c.GetPreferredSize(Size.Empty) : c.Size;
 				size += vertical ? pref.Width : pref.Height;
 			}
 			if (vertical) Width = size; else Height = size;
@@ -213,17 +213,30 @@ namespace Infragistics.Win.UltraWinToolbars
 				if (tool.InstanceProps.IsFirstInGroup && Strip.Items.Count > 0) Strip.Items.Add(new ToolStripSeparator());
 				ToolStripItem item = tool.Item;
 				tool.Refresh();
-				if (item is ToolStripButton)
-				{
-					item.DisplayStyle = item.Image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
-					item.TextImageRelation = Settings.CaptionPlacement == TextPlacement.BelowImage ? TextImageRelation.ImageAboveText : TextImageRelation.ImageBeforeText;
-					item.ImageScaling = ToolStripItemImageScaling.SizeToFit;
-				}
+				if (item is ToolStripButton) SizeButton(item, large);
 				Strip.Items.Add(item);
 			}
+			int height = 25;
+			foreach (ToolStripItem item in Strip.Items) height = Math.Max(height, item.Height + item.Margin.Vertical + Strip.Padding.Vertical + 2);
+			Strip.AutoSize = false;
+			Strip.Height = height;
 			Strip.ResumeLayout(true);
 			FitSprings();
 			_manager.PlaceToolbars();
+		}
+
+		/// <summary>Gives a button a fixed size for its image and caption, placed as Settings say.</summary>
+		void SizeButton(ToolStripItem item, Size imageSize)
+		{
+			bool below = Settings.CaptionPlacement == TextPlacement.BelowImage;
+			item.DisplayStyle = item.Image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
+			item.TextImageRelation = below ? TextImageRelation.ImageAboveText : TextImageRelation.ImageBeforeText;
+			item.ImageScaling = ToolStripItemImageScaling.SizeToFit;
+			Size text = TextRenderer.MeasureText(item.Text ?? "", Strip.Font);
+			Size image = item.Image == null ? Size.Empty : imageSize;
+			item.AutoSize = false;
+			item.Size = below ? new Size(Math.Max(image.Width, text.Width) + 12, image.Height + text.Height + 8)
+				: new Size(image.Width + text.Width + 14, Math.Max(image.Height, text.Height) + 8);
 		}
 
 		bool _fitting;

@@ -32,8 +32,9 @@ namespace Infragistics.Win.UltraWinGrid
 		int _suspend;
 		bool _inCellChange, _committing, _suppressCellChange, _applying;
 		readonly List<MethodInvoker> _deferred = new List<MethodInvoker>();
-		UltraGridCell _pendingCell;
+		UltraGridCell _pendingCell, _pendingCheckCell;
 		string _pendingText;
+		CheckState _pendingCheck;
 		TextBox _editBox;
 		Font _boldFont;
 		UltraGridColumn _dragColumn;
@@ -60,7 +61,8 @@ namespace Infragistics.Win.UltraWinGrid
 			_dgv.CellBeginEdit += OnCellBeginEdit;
 			_dgv.CellEndEdit += OnCellEndEdit;
 			_dgv.EditingControlShowing += OnEditingControlShowing;
-			_dgv.CurrentCellDirtyStateChanged += OnCurrentCellDirtyStateChanged;
+			_dgv.CellMouseClick += OnCellMouseClick;
+			_dgv.KeyDown += OnGridKeyDown;
 			_dgv.CurrentCellChanged += delegate { _dgv.Invalidate(); };
 			_dgv.CellPainting += OnCellPainting;
 			_dgv.Paint += OnGridPaint;
@@ -372,7 +374,7 @@ namespace Infragistics.Win.UltraWinGrid
 					{
 						if (DisplayLayout.AutoFit) c.FillWeight = col.Width; else c.Width = Math.Max(c.MinimumWidth, col.Width);
 					}
-					c.ReadOnly = ColumnActivation(col) != Activation.AllowEdit;
+					c.ReadOnly = col.IsCheckBox || ColumnActivation(col) != Activation.AllowEdit;
 				}
 				if (groups)
 				{
@@ -591,7 +593,7 @@ namespace Infragistics.Win.UltraWinGrid
 			UltraGridRow row = RowAt(e.RowIndex);
 			if (col == null || row == null) return;
 			object raw = row.DataRow[col.DataColumn];
-			if (col.IsCheckBox) e.Value = ToCheckState(col, raw) == CheckState.Checked;
+			if (col.IsCheckBox) e.Value = (_pendingCheckCell != null && _pendingCheckCell.Row == row && _pendingCheckCell.Column == col ? _pendingCheck : ToCheckState(col, raw)) == CheckState.Checked;
 			else e.Value = DisplayText(raw);
 		}
 
@@ -614,23 +616,10 @@ namespace Infragistics.Win.UltraWinGrid
 			UltraGridColumn col = ColumnOf(e.ColumnIndex);
 			UltraGridRow row = RowAt(e.RowIndex);
 			if (col == null || row == null || !IsEditable(e.RowIndex, e.ColumnIndex)) return;
+			if (col.IsCheckBox) return;
 			object newValue;
-			string text;
-			if (col.IsCheckBox)
-			{
-				CheckState state = e.Value is bool ? ((bool)e.Value ? CheckState.Checked : CheckState.Unchecked)
-					: e.Value is CheckState ? (CheckState)e.Value : CheckState.Unchecked;
-				text = state.ToString();
-				if (col.Editor.DataFilter != null)
-					newValue = col.Editor.DataFilter.Convert(new EditorDataFilterConvertArgs(ConversionDirection.EditorToOwner, state));
-				else
-					newValue = col.DataColumn.DataType == typeof(string) ? (object)(state == CheckState.Checked).ToString() : state == CheckState.Checked;
-			}
-			else
-			{
-				text = e.Value == null ? "" : e.Value.ToString();
-				if (!TryParse(text, col.DataColumn, out newValue)) return;
-			}
+			string text = e.Value == null ? "" : e.Value.ToString();
+			if (!TryParse(text, col.DataColumn, out newValue)) return;
 			Commit(row.CellFor(col), newValue, text);
 		}
 
@@ -675,7 +664,7 @@ namespace Infragistics.Win.UltraWinGrid
 		bool EndEditAndCommit()
 		{
 			if (_committing) return false;
-			if (_dgv.IsCurrentCellDirty && !_dgv.IsCurrentCellInEditMode) _dgv.CommitEdit(DataGridViewDataErrorContexts.Commit);
+			CommitPendingCheck();
 			if (!_dgv.IsCurrentCellInEditMode) return true;
 			return _dgv.EndEdit();
 		}
@@ -697,12 +686,11 @@ namespace Infragistics.Win.UltraWinGrid
 		void OnEditTextChanged(object sender, EventArgs e)
 		{
 			if (_suppressCellChange || !_dgv.IsCurrentCellInEditMode) return;
-			RaiseCellChange();
+			RaiseCellChange(ActiveCell);
 		}
 
-		void RaiseCellChange()
+		void RaiseCellChange(UltraGridCell cell)
 		{
-			UltraGridCell cell = ActiveCell;
 			if (cell == null) return;
 			bool outer = !_inCellChange;
 			_inCellChange = true;
@@ -716,16 +704,51 @@ namespace Infragistics.Win.UltraWinGrid
 			AfterExitEditMode?.Invoke(this, EventArgs.Empty);
 		}
 
-		/// <summary>A toggled check box: the editor's ValueChanged, then CellChange, then commit.</summary>
-		void OnCurrentCellDirtyStateChanged(object sender, EventArgs e)
+		void OnCellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+		{
+			if (e.Button == MouseButtons.Left && e.RowIndex >= 0) ToggleCheck(e.RowIndex, e.ColumnIndex);
+		}
+
+		void OnGridKeyDown(object sender, KeyEventArgs e)
 		{
 			DataGridViewCell current = _dgv.CurrentCell;
-			if (current == null || !_dgv.IsCurrentCellDirty || !(current is DataGridViewCheckBoxCell)) return;
-			UltraGridColumn col = ColumnOf(current.ColumnIndex);
-			if (col == null) return;
+			if (e.KeyCode != Keys.Space || current == null || !_dgv.Columns[current.ColumnIndex].ReadOnly) return;
+			if (ToggleCheck(current.RowIndex, current.ColumnIndex)) e.Handled = true;
+		}
+
+		/// <summary>A user's toggle of a check box: the editor's ValueChanged, then CellChange, then
+		/// the value goes through the editor's data filter into the DataRow.</summary>
+		bool ToggleCheck(int rowIndex, int colIndex)
+		{
+			UltraGridColumn col = ColumnOf(colIndex);
+			UltraGridRow row = RowAt(rowIndex);
+			if (col == null || row == null || !col.IsCheckBox || !IsEditable(rowIndex, colIndex)) return false;
+			CommitPendingCheck();
+			UltraGridCell cell = row.CellFor(col);
+			_pendingCheck = ToCheckState(col, row.DataRow[col.DataColumn]) == CheckState.Checked ? CheckState.Unchecked : CheckState.Checked;
+			_pendingCheckCell = cell;
+			_dgv.InvalidateCell(colIndex, rowIndex);
 			col.Editor.OnValueChanged(col.Editor);
-			RaiseCellChange();
-			if (_dgv.IsCurrentCellDirty) _dgv.CommitEdit(DataGridViewDataErrorContexts.Commit);
+			RaiseCellChange(cell);
+			CommitPendingCheck();
+			return true;
+		}
+
+		void CommitPendingCheck()
+		{
+			UltraGridCell cell = _pendingCheckCell;
+			if (cell == null || _committing) return;
+			_pendingCheckCell = null;
+			UltraGridColumn col = cell.Column;
+			object value;
+			if (col.Editor.DataFilter != null)
+				value = col.Editor.DataFilter.Convert(new EditorDataFilterConvertArgs(ConversionDirection.EditorToOwner, _pendingCheck));
+			else if (col.DataColumn.DataType == typeof(bool))
+				value = _pendingCheck == CheckState.Checked;
+			else
+				value = (_pendingCheck == CheckState.Checked).ToString();
+			Commit(cell, value, _pendingCheck.ToString());
+			_dgv.Invalidate();
 		}
 
 		bool NextCell()
