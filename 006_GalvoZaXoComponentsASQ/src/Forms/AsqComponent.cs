@@ -814,7 +814,15 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
                     scannerStart.Verb = "Open";
                     scanner.StartInfo = scannerStart;
 
-                    scanner.Start();
+                    try
+                    {
+                        scanner.Start();
+                    }
+                    catch (Win32Exception)
+                    {
+                        // No program opens PDFs here (Mono without a viewer); the file is written.
+                        Console.Error.WriteLine("No PDF viewer to open " + aPdf.Outfile);
+                    }
                 }
                 else
                 {

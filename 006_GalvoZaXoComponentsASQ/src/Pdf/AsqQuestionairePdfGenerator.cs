@@ -184,6 +184,16 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
             }
         }
 
+        // The fonts below need the font resolver, and static fields are made before the base
+        // constructor registers it.
+        private static readonly bool _fontResolverRegistered = RegisterFontResolver();
+
+        private static bool RegisterFontResolver()
+        {
+            LiberationFontResolver.Register();
+            return true;
+        }
+
         private static readonly XBrush
             _black = XBrushes.Black;
 
