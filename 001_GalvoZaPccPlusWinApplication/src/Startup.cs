@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using GalvoZa.PccPlus.UI;
+using MainWindow = GalvoZa.WellChildModule.Desktop.DesktopWindow;
 
 namespace GalvoZa.PccPlus.WinApplication
 {

@@ -42,6 +42,7 @@ namespace GalvoZa.WellChildModule.Desktop
 		public DesktopWindow()
 		{
 			InitializeComponent();
+			IsMdiContainer = false;	// no MDI child is ever opened, and Mono draws the MDI client over the module tabs
 		}
 
 
@@ -279,7 +280,7 @@ namespace GalvoZa.WellChildModule.Desktop
 				@"settings");
 			Framework.LoadConnectionSpecs(LocalPersistentStore.CreateIn(Environment.SpecialFolder.LocalApplicationData,
 				EntryAssemblyInfo.AssemblyCompany + "/" + EntryAssemblyInfo.AssemblyProduct, false),
-				@"connectiosn");
+				@"connections");
 
 			LoginProcess login = Framework.CreateLoginProcess();
 			// Login may already have happened inside the framework (for example from bootstrap
@@ -322,7 +323,7 @@ namespace GalvoZa.WellChildModule.Desktop
 				// of three still exits.
 				if (RemoteSession.User.HasSecurityKeys(keyList).Count != keyList.Length)
 				{
-					MessageBox.Show(this, "You are missing one the following security keys:\n\n" + string.Join(", ", keyList) + "\n\nContact your site manager.  The application will now exit.", "Login Failed");
+					MessageBox.Show(this, "You are missing one of the following security keys:\n\n" + string.Join(", ", keyList) + "\n\nContact your site manager.  The application will now exit.", "Login Failed");
 					Close();
 					return;
 				}
@@ -343,7 +344,7 @@ namespace GalvoZa.WellChildModule.Desktop
 			// window failing. Tab and help menu order follow these calls.
 			AttemptToAddComponentFromName("Reminder List", "GalvoZa.Xo.Components.WellChildReminderList",  "GalvoZa.Xo.Components.WellChildReminderList.Forms.WellChildReminderListComponent");
 			AttemptToAddComponentFromName("Patient Education", "GalvoZa.Xo.Components.WellChildPatientEducation",  "GalvoZa.Xo.Components.WellChildPatientEducation.Forms.WellChildPatientEducationComponent");
-			AttemptToAddComponentFromName("Pediatic Growth Charts", "GalvoZa.Xo.Components.PediatricGrowthChart",  "GalvoZa.Xo.Components.PediatricGrowthChart.Forms.GrowthChartsComponent");
+			AttemptToAddComponentFromName("Pediatric Growth Charts", "GalvoZa.Xo.Components.PediatricGrowthChart",  "GalvoZa.Xo.Components.PediatricGrowthChart.Forms.GrowthChartsComponent");
 			AttemptToAddComponentFromName("Ages and Stages (ASQ)", "GalvoZa.Xo.Components.ASQ",  "GalvoZa.Xo.Components.ASQ.Forms.AsqComponent");
 
 			// Designer may leave placeholder pages; clearing first ensures the tabs are exactly
