@@ -55,7 +55,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
             aGrid.DisplayLayout.Bands[0].Columns["TITLE"].Width = 350;
             aGrid.DisplayLayout.Bands[0].Columns["CODE"].Width = 75;
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Width = 75;
-            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Style = ColumnStyle.CheckBox;
+            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.CheckBox;
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.DataFilter = new InfraCheckEditorDataFiler();
             // Toggling any checkbox marks the main window dirty and refreshes its cues, so the
             // change can be saved.

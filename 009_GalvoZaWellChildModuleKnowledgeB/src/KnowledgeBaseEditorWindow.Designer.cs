@@ -120,6 +120,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 			// 
 			this.menuItem7.Index = 1;
 			this.menuItem7.Text = "Refresh";
+			this.menuItem7.Click += new System.EventHandler(this.menuItem7_Click);
 			// 
 			// menuItem4
 			// 
@@ -415,7 +416,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
             }
             if ( activeEditor == null ) {
                 activeEditor = SelectEditor();
-                if (activeEditor == null)
+                if (!activeEditor.IsEditor)
                 {
                     Close();
                     return;
@@ -513,8 +514,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 		                kbGrid.DisplayLayout.Override.SpecialRowSeparatorAppearance.BackColor = System.Drawing.Color.DimGray;
 		                kbGrid.DisplayLayout.GroupByBox.Hidden = true;
 
-		                ShowFilter = false;
-		                ShowGroupBy = false;
+		                ResetTools();
 
 		                UpdateCues();
 		        } finally 
@@ -598,6 +598,11 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 		private void menuItem3_Click(object sender, EventArgs e)
 		{
 		        CloseApplication();
+		}
+
+		private void menuItem7_Click(object sender, EventArgs e)
+		{
+			CancelChanges();
 		}
 
 		private void menuItem5_Popup(object sender, EventArgs e)
@@ -855,7 +860,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 		private void menuItem6_Click(object sender, EventArgs e)
 		{
 			if ( Framework.AttemptUserInputSetDivision( "Change Division" , this ) ) {
-				ActiveEditor.RefreshData();
+				RefreshGrid();
 			}
 		}
 
