@@ -200,14 +200,17 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
 
             AddLabel("Visit:", 12, 12, 110);
             this.visitCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.visitCombo.Name = "visitCombo";
             this.visitCombo.Location = new System.Drawing.Point(128, 12);
             this.visitCombo.Size = new System.Drawing.Size(230, 21);
             this.visitCombo.SelectedIndexChanged += new System.EventHandler(this.visitCombo_SelectedIndexChanged);
             AddLabel("Test date:", 12, 40, 110);
             this.testDatePicker.Format = System.Windows.Forms.DateTimePickerFormat.Short;
+            this.testDatePicker.Name = "testDatePicker";
             this.testDatePicker.Location = new System.Drawing.Point(128, 40);
             this.testDatePicker.Size = new System.Drawing.Size(110, 20);
             AddLabel("ASQ form (months):", 12, 68, 110);
+            this.formInput.Name = "formInput";
             this.formInput.Location = new System.Drawing.Point(128, 68);
             this.formInput.Size = new System.Drawing.Size(50, 20);
             AddLabel("Score", 128, 96, 60);
@@ -228,6 +231,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
             // cancelButton
             // 
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.cancelButton.Name = "cancelButton";
             this.cancelButton.Location = new System.Drawing.Point(283, 260);
             this.cancelButton.Size = new System.Drawing.Size(75, 23);
             this.cancelButton.Text = "Cancel";
@@ -236,6 +240,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
             // 
             // okButton
             // 
+            this.okButton.Name = "okButton";
             this.okButton.Location = new System.Drawing.Point(196, 260);
             this.okButton.Size = new System.Drawing.Size(81, 23);
             this.okButton.Text = "Ok";
