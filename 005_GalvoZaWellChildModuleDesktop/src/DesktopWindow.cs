@@ -604,7 +604,7 @@ namespace GalvoZa.WellChildModule.Desktop
 			// After a division change the current patient is cleared, since the patient context
 			// belongs to the previous division.
 			if (Framework.AttemptUserInputSetDivision("Change Division", this))
-				Framework.ChangePatient(null, false);
+				ContextTool.Reset();	// ChangePatient(null) and the search box back to its placeholder
 		}
 	}
 

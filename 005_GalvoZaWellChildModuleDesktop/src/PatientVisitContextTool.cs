@@ -116,6 +116,7 @@ namespace GalvoZa.WellChildModule.Desktop
 			this.patientCombo.Sorted = true;
 			this.patientCombo.TabIndex = 30;
 			this.patientCombo.SelectedIndexChanged += new System.EventHandler(this.patientCombo_SelectedIndexChanged);
+			this.patientCombo.DropDownClosed += new System.EventHandler(this.patientCombo_SelectedIndexChanged);	// Mono raises SelectedIndexChanged for a pick while the list is still dropped down
 			this.patientCombo.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.patientCombo_PreviewKeyDown);
 			this.patientCombo.TextUpdate += new System.EventHandler(this.chartText_TextChanged);
 			// 
