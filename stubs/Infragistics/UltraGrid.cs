@@ -15,9 +15,23 @@ namespace Infragistics.Win.UltraWinGrid
 {
 	public class UltraGrid : Control, ISupportInitialize
 	{
+		/// <summary>The DataGridView underneath; Tab moves on as NextCell does.</summary>
 		class GridView : DataGridView
 		{
+			internal UltraGrid Owner;
 			public GridView() { DoubleBuffered = true; }
+
+			protected override bool ProcessDialogKey(Keys keyData)
+			{
+				if (keyData == Keys.Tab && Owner.NextCell()) return true;
+				return base.ProcessDialogKey(keyData);
+			}
+
+			protected override bool ProcessDataGridViewKey(KeyEventArgs e)
+			{
+				if (e.KeyData == Keys.Tab && Owner.NextCell()) return true;
+				return base.ProcessDataGridViewKey(e);
+			}
 		}
 
 		readonly GridView _dgv = new GridView();
@@ -45,6 +59,7 @@ namespace Infragistics.Win.UltraWinGrid
 			Rows = new RowsCollection(this);
 			ExitEditModeOnLeave = true;
 
+			_dgv.Owner = this;
 			_dgv.Dock = DockStyle.Fill;
 			_dgv.VirtualMode = true;
 			_dgv.AutoGenerateColumns = false;
@@ -147,15 +162,9 @@ namespace Infragistics.Win.UltraWinGrid
 					_filterBoxes.Clear();
 					if (_table != null)
 					{
-						foreach (DataColumn dc in _table.Columns)
-						{
-							UltraGridColumn col = new UltraGridColumn(band, dc);
-							band.Columns.List.Add(col);
-							_dgv.Columns.Add(MakeGridColumn(col));
-						}
+						foreach (DataColumn dc in _table.Columns) band.Columns.List.Add(new UltraGridColumn(band, dc));
 						_view = new DataView(_table);
 						_view.ListChanged += OnListChanged;
-						_dgv.RowCount = _view.Count;
 					}
 				}
 				finally { _suspend--; }
@@ -201,7 +210,7 @@ namespace Infragistics.Win.UltraWinGrid
 				if (Defer(delegate { ActiveCell = value; })) return;
 				if (value == null) { _dgv.CurrentCell = null; return; }
 				int index = IndexOf(value.Row);
-				int col = Band.Columns.List.IndexOf(value.Column);
+				int col = GridIndexOf(value.Column);
 				if (index < 0 || col < 0 || !_dgv.Columns[col].Visible) return;
 				_dgv.CurrentCell = _dgv[col, index];
 			}
@@ -255,8 +264,13 @@ namespace Infragistics.Win.UltraWinGrid
 
 		UltraGridColumn ColumnOf(int index)
 		{
-			List<UltraGridColumn> list = Band.Columns.List;
-			return index >= 0 && index < list.Count ? list[index] : null;
+			return index >= 0 && index < _dgv.Columns.Count ? _dgv.Columns[index].Tag as UltraGridColumn : null;
+		}
+
+		int GridIndexOf(UltraGridColumn col)
+		{
+			for (int i = 0; i < _dgv.Columns.Count; i++) if (_dgv.Columns[i].Tag == col) return i;
+			return -1;
 		}
 
 		internal string CellText(UltraGridCell cell)
@@ -350,17 +364,20 @@ namespace Infragistics.Win.UltraWinGrid
 				bool groups = band.Groups.List.Count > 0;
 				List<UltraGridColumn> cols = band.Columns.List;
 				_dgv.AutoSizeColumnsMode = DisplayLayout.AutoFit ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
-				for (int i = 0; i < cols.Count && i < _dgv.Columns.Count; i++)
+				_dgv.ScrollBars = DisplayLayout.AutoFit ? ScrollBars.Vertical : ScrollBars.Both;
+				// Screen order: the groups' columns in group order, then the rest in table order.
+				List<UltraGridColumn> order = new List<UltraGridColumn>();
+				foreach (UltraGridGroup g in band.Groups.List)
+					foreach (UltraGridColumn col in g.Columns.List) if (cols.Contains(col) && !order.Contains(col)) order.Add(col);
+				foreach (UltraGridColumn col in cols) if (!order.Contains(col)) order.Add(col);
+				bool same = order.Count == _dgv.Columns.Count;
+				for (int i = 0; same && i < order.Count; i++)
+					same = _dgv.Columns[i].Tag == order[i] && order[i].IsCheckBox == _dgv.Columns[i] is DataGridViewCheckBoxColumn;
+				if (!same) RebuildColumns(order);
+				for (int i = 0; i < _dgv.Columns.Count; i++)
 				{
-					UltraGridColumn col = cols[i];
 					DataGridViewColumn c = _dgv.Columns[i];
-					if (col.IsCheckBox != c is DataGridViewCheckBoxColumn)
-					{
-						if (_dgv.CurrentCell != null && _dgv.CurrentCell.ColumnIndex == i) _dgv.CurrentCell = null;
-						_dgv.Columns.RemoveAt(i);
-						c = MakeGridColumn(col);
-						_dgv.Columns.Insert(i, c);
-					}
+					UltraGridColumn col = (UltraGridColumn)c.Tag;
 					bool inGroup = !groups || band.Groups.List.Exists(g => g.Columns.List.Contains(col));
 					bool visible = !col.Hidden && inGroup;
 					if (c.Visible != visible)
@@ -375,17 +392,6 @@ namespace Infragistics.Win.UltraWinGrid
 						if (DisplayLayout.AutoFit) c.FillWeight = col.Width; else c.Width = Math.Max(c.MinimumWidth, col.Width);
 					}
 					c.ReadOnly = col.IsCheckBox || ColumnActivation(col) != Activation.AllowEdit;
-				}
-				if (groups)
-				{
-					int display = 0;
-					foreach (UltraGridGroup g in band.Groups.List)
-						foreach (UltraGridColumn col in g.Columns.List)
-						{
-							int i = cols.IndexOf(col);
-							if (i >= 0 && i < _dgv.Columns.Count && _dgv.Columns[i].DisplayIndex != display) _dgv.Columns[i].DisplayIndex = display;
-							display++;
-						}
 				}
 				int lineHeight = Font.Height;
 				if (groups)
@@ -419,6 +425,21 @@ namespace Infragistics.Win.UltraWinGrid
 			}
 			finally { _applying = false; }
 			_dgv.Invalidate();
+		}
+
+		/// <summary>Makes the grid's columns again in this order, keeping the current cell.</summary>
+		void RebuildColumns(List<UltraGridColumn> order)
+		{
+			UltraGridColumn currentCol = _dgv.CurrentCell == null ? null : ColumnOf(_dgv.CurrentCell.ColumnIndex);
+			int currentRow = _dgv.CurrentCell == null ? -1 : _dgv.CurrentCell.RowIndex;
+			if (_dgv.IsCurrentCellInEditMode) EndEditAndCommit();
+			_dgv.CurrentCell = null;
+			_dgv.RowCount = 0;
+			_dgv.Columns.Clear();
+			foreach (UltraGridColumn col in order) _dgv.Columns.Add(MakeGridColumn(col));
+			if (_view != null && order.Count > 0) _dgv.RowCount = _view.Count;
+			int ci = currentCol == null ? -1 : GridIndexOf(currentCol);
+			if (ci >= 0 && currentRow >= 0 && currentRow < _dgv.RowCount && _dgv.Columns[ci].Visible) _dgv.CurrentCell = _dgv[ci, currentRow];
 		}
 
 		Activation ColumnActivation(UltraGridColumn col)
@@ -579,7 +600,7 @@ namespace Infragistics.Win.UltraWinGrid
 		void OnListChanged(object sender, ListChangedEventArgs e)
 		{
 			if (_view == null) return;
-			if (_dgv.RowCount != _view.Count)
+			if (_dgv.RowCount != _view.Count && _dgv.Columns.Count > 0)
 			{
 				if (_dgv.CurrentCell != null && _dgv.CurrentCell.RowIndex >= _view.Count) _dgv.CurrentCell = null;
 				_dgv.RowCount = _view.Count;
@@ -757,18 +778,13 @@ namespace Infragistics.Win.UltraWinGrid
 			if (current == null) return false;
 			bool editing = _dgv.IsCurrentCellInEditMode;
 			EndEditAndCommit();
-			List<DataGridViewColumn> order = new List<DataGridViewColumn>();
-			for (DataGridViewColumn c = _dgv.Columns.GetFirstColumn(DataGridViewElementStates.Visible); c != null;
-				c = _dgv.Columns.GetNextColumn(c, DataGridViewElementStates.Visible, DataGridViewElementStates.None))
-				order.Add(c);
-			int pos = order.IndexOf(_dgv.Columns[current.ColumnIndex]);
 			for (int r = current.RowIndex; r < _dgv.RowCount; r++)
 			{
-				for (int i = r == current.RowIndex ? pos + 1 : 0; i < order.Count; i++)
+				for (int i = r == current.RowIndex ? current.ColumnIndex + 1 : 0; i < _dgv.Columns.Count; i++)
 				{
-					if (CellActivation(r, order[i].Index) == Activation.Disabled) continue;
-					_dgv.CurrentCell = _dgv[order[i].Index, r];
-					if (editing && IsEditable(r, order[i].Index)) _dgv.BeginEdit(true);
+					if (!_dgv.Columns[i].Visible || CellActivation(r, i) == Activation.Disabled) continue;
+					_dgv.CurrentCell = _dgv[i, r];
+					if (editing && IsEditable(r, i)) _dgv.BeginEdit(true);
 					return true;
 				}
 			}
@@ -849,8 +865,8 @@ namespace Infragistics.Win.UltraWinGrid
 				Rectangle span = Rectangle.Empty;
 				foreach (UltraGridColumn col in g.Columns.List)
 				{
-					int i = cols.IndexOf(col);
-					if (i < 0 || i >= _dgv.Columns.Count || !_dgv.Columns[i].Visible) continue;
+					int i = GridIndexOf(col);
+					if (i < 0 || !_dgv.Columns[i].Visible) continue;
 					Rectangle r = _dgv.GetCellDisplayRectangle(i, -1, false);
 					if (r.Width <= 0) continue;
 					span = span.IsEmpty ? r : Rectangle.Union(span, r);
