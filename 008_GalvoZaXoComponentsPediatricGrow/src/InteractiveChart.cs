@@ -350,10 +350,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
       Image anImage = Image.FromStream(imageStream);
       imageStream.Close();
 
-      // The image is copied into a 24bpp bitmap so the result no longer depends on the closed
+      // The image is copied into a 32bpp bitmap so the result no longer depends on the closed
       // stream, and so Graphics.FromImage can draw on it, which GDI+ refuses for indexed GIF
-      // formats.
-      Bitmap bitmap = new Bitmap(anImage.Width, anImage.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+      // formats. (Mono's PictureBox leaves a 24bpp image blank on its first paint.)
+      Bitmap bitmap = new Bitmap(anImage.Width, anImage.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
       Graphics g = Graphics.FromImage(bitmap);
       g.DrawImage(anImage, 0, 0);
       g.Dispose();

@@ -391,8 +391,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Forms {
             try {
                 Cursor = Cursors.WaitCursor;
                 if (aPdf.Print()) {
+                    LogService.Info("PDF written to " + aPdf.Outfile);
                     Process pdfProcess = new Process();
-                    var startInfo = new ProcessStartInfo(aPdf.Outfile);
+                    // Mono's shell execute opens no documents: there the desktop's opener gets the file.
+                    var startInfo = Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + aPdf.Outfile + "\"") : new ProcessStartInfo(aPdf.Outfile);
                     startInfo.Verb = "Open";
                     pdfProcess.StartInfo = startInfo;
                     pdfProcess.Start();
