@@ -176,6 +176,7 @@ namespace Infragistics.Win.UltraWinToolbars
 			Strip.GripStyle = ToolStripGripStyle.Hidden;
 			Strip.RenderMode = ToolStripRenderMode.System;
 			Strip.ShowItemToolTips = true;
+			Strip.Font = Control.DefaultFont;
 			Strip.CanOverflow = false;
 			Strip.SizeChanged += delegate { FitSprings(); };
 		}
@@ -531,7 +532,9 @@ namespace Infragistics.Win.UltraWinToolbars
 		internal override ToolStripItem CreateItem()
 		{
 			Control c = Control ?? new Panel();
+			Font font = c.Font;
 			ToolStripControlHost host = new ToolStripControlHost(c);
+			host.Font = font;
 			host.AutoSize = false;
 			host.Size = c.Size;
 			return host;
