@@ -97,7 +97,7 @@ namespace WellChild.Tests
 			Assert.Equal(new[] { first, second }, tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
 			foreach (TabPage page in tabs.TabPages)
 			{
-				Assert.NotEmpty(Points(page).Where(p => p.DisplayOnGraph));
+				Assert.Contains(Points(page), p => p.DisplayOnGraph);
 				Assert.All(Points(page).Where(p => p.DisplayOnGraph), p => Assert.Matches(@"^Percentile: \d+%$", p.Percentile));
 			}
 		}
@@ -108,7 +108,7 @@ namespace WellChild.Tests
 			var component = Show();
 			var tabs = Select(component, "100106");
 			Assert.Equal("Patient must be 21 years old or younger", ((Label)Field(component, "statusLabel")).Text);
-			Assert.Equal(0, tabs.TabPages.Count);
+			Assert.Empty(tabs.TabPages);
 			Select(component, "100105");
 			Assert.Equal("No data available to generate growth charts", ((Label)Field(component, "availabilityLabel")).Text);
 			Assert.False(((Button)Field(component, "printChartsButton")).Enabled);
