@@ -50,6 +50,7 @@ namespace Infragistics.Win.UltraWinGrid
 		string _pendingText;
 		CheckState _pendingCheck;
 		TextBox _editBox;
+		DataRow _editRow;
 		Font _boldFont;
 		UltraGridColumn _dragColumn;
 
@@ -191,8 +192,13 @@ namespace Infragistics.Win.UltraWinGrid
 				}
 				int index = IndexOf(value);
 				if (index < 0) return;
-				DataGridViewColumn first = _dgv.Columns.GetFirstColumn(DataGridViewElementStates.Visible);
-				if (first != null) _dgv.CurrentCell = _dgv[first.Index, index];
+				EndEditAndCommit();
+				for (int i = 0; i < _dgv.Columns.Count; i++)
+				{
+					if (!_dgv.Columns[i].Visible) continue;
+					_dgv.CurrentCell = _dgv[i, index];
+					break;
+				}
 			}
 		}
 
@@ -212,6 +218,7 @@ namespace Infragistics.Win.UltraWinGrid
 				int index = IndexOf(value.Row);
 				int col = GridIndexOf(value.Column);
 				if (index < 0 || col < 0 || !_dgv.Columns[col].Visible) return;
+				EndEditAndCommit();
 				_dgv.CurrentCell = _dgv[col, index];
 			}
 		}
@@ -249,7 +256,11 @@ namespace Infragistics.Win.UltraWinGrid
 		internal UltraGridRow RowAt(int index)
 		{
 			if (_view == null || index < 0 || index >= _view.Count) return null;
-			DataRow dr = _view[index].Row;
+			return RowFor(_view[index].Row);
+		}
+
+		UltraGridRow RowFor(DataRow dr)
+		{
 			UltraGridRow row;
 			if (!_rows.TryGetValue(dr, out row)) _rows[dr] = row = new UltraGridRow(this, dr);
 			return row;
@@ -278,7 +289,7 @@ namespace Infragistics.Win.UltraWinGrid
 			if (_pendingCell == cell) return _pendingText;
 			DataGridViewCell current = _dgv.CurrentCell;
 			if (current != null && _dgv.IsCurrentCellInEditMode && _dgv.EditingControl != null
-				&& ColumnOf(current.ColumnIndex) == cell.Column && RowAt(current.RowIndex) == cell.Row)
+				&& ColumnOf(current.ColumnIndex) == cell.Column && _editRow == cell.Row.DataRow)
 				return _dgv.EditingControl.Text;
 			DataRow dr = cell.Row.DataRow;
 			if (dr.RowState == DataRowState.Deleted || dr.RowState == DataRowState.Detached && dr.Table == null) return "";
@@ -600,6 +611,16 @@ namespace Infragistics.Win.UltraWinGrid
 		void OnListChanged(object sender, ListChangedEventArgs e)
 		{
 			if (_view == null) return;
+			DataGridViewCell current = _dgv.CurrentCell;
+			DataRow edited = _editRow;
+			if (edited != null && current != null && (current.RowIndex >= _view.Count || _view[current.RowIndex].Row != edited))
+			{
+				// The row being edited moved: commit into it and follow it.
+				UltraGridColumn col = ColumnOf(current.ColumnIndex);
+				EndEditAndCommit();
+				int index = IndexOf(RowFor(edited));
+				if (index >= 0 && index < _dgv.RowCount && col != null) _dgv.CurrentCell = _dgv[GridIndexOf(col), index];
+			}
 			if (_dgv.RowCount != _view.Count && _dgv.Columns.Count > 0)
 			{
 				if (_dgv.CurrentCell != null && _dgv.CurrentCell.RowIndex >= _view.Count) _dgv.CurrentCell = null;
@@ -634,10 +655,11 @@ namespace Infragistics.Win.UltraWinGrid
 		void OnCellValuePushed(object sender, DataGridViewCellValueEventArgs e)
 		{
 			if (_committing) return;
+			// The edited row may have moved under the editor when rows were added or sorted.
 			UltraGridColumn col = ColumnOf(e.ColumnIndex);
-			UltraGridRow row = RowAt(e.RowIndex);
-			if (col == null || row == null || !IsEditable(e.RowIndex, e.ColumnIndex)) return;
-			if (col.IsCheckBox) return;
+			UltraGridRow row = _editRow != null ? RowFor(_editRow) : RowAt(e.RowIndex);
+			if (col == null || row == null || col.IsCheckBox) return;
+			if ((Activation)Math.Max((int)ColumnActivation(col), (int)row.Activation) != Activation.AllowEdit) return;
 			object newValue;
 			string text = e.Value == null ? "" : e.Value.ToString();
 			if (!TryParse(text, col.DataColumn, out newValue)) return;
@@ -693,6 +715,7 @@ namespace Infragistics.Win.UltraWinGrid
 		void OnCellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
 		{
 			if (!IsEditable(e.RowIndex, e.ColumnIndex)) { e.Cancel = true; return; }
+			_editRow = RowAt(e.RowIndex).DataRow;
 			_suppressCellChange = true;
 		}
 
@@ -722,6 +745,7 @@ namespace Infragistics.Win.UltraWinGrid
 		void OnCellEndEdit(object sender, DataGridViewCellEventArgs e)
 		{
 			_suppressCellChange = true;
+			_editRow = null;
 			AfterExitEditMode?.Invoke(this, EventArgs.Empty);
 		}
 
