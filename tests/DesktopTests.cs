@@ -81,8 +81,7 @@ namespace WellChild.Tests
 			RpmsServer.AutoSignIn = user;
 			_window?.Dispose();
 			_window = new DesktopWindow();
-			try { _window.Show(); }
-			catch (NullReferenceException) when (_window.IsDisposed) { }	// Mono's Show after a Close in Load
+			_window.Show();
 			Application.DoEvents();
 			return _window;
 		}

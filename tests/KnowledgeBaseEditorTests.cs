@@ -91,8 +91,7 @@ namespace WellChild.Tests
 		{
 			_window?.Dispose();
 			_window = new KnowledgeBaseEditorWindow();
-			// Mono sets the form's menu after Load; when Load has closed the window that throws.
-			try { _window.Show(); } catch (NullReferenceException) when (_window.IsDisposed) { }
+			_window.Show();
 			Application.DoEvents();
 			return _window;
 		}

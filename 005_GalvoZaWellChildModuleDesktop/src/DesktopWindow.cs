@@ -45,6 +45,12 @@ namespace GalvoZa.WellChildModule.Desktop
 			IsMdiContainer = false;	// no MDI child is ever opened, and Mono draws the MDI client over the module tabs
 		}
 
+		// Mono creates the window again after a Load that closed it, and fails on the gone handle.
+		protected override void OnCreateControl()
+		{
+			if (!IsDisposed) base.OnCreateControl();
+		}
+
 
 		protected override void Dispose(bool disposing)
 		{

@@ -41,6 +41,12 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 			InitializeComponent();
 		}
 
+		// Mono creates the window again after a Load that closed it, and fails on the gone handle.
+		protected override void OnCreateControl()
+		{
+			if (!IsDisposed) base.OnCreateControl();
+		}
+
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
