@@ -39,7 +39,14 @@ namespace EhrHostExample
 			WinFramework session = (WinFramework)new CSS_ServerClass().Session;
 			form.Shown += delegate
 			{
-				Patient patient = session.FindPatients(args[0], 1)[0];
+				var found = session.FindPatients(args[0], 1);
+				if (found.Count == 0)
+				{
+					Console.Error.WriteLine("No patient with chart number " + args[0]);
+					form.Close();
+					return;
+				}
+				Patient patient = found[0];
 				if (Pending(sinks, true))
 					session.ChangePatient(patient);
 				foreach (ICSS_PatientEvents sink in sinks)
