@@ -83,7 +83,7 @@ namespace Infragistics.Win.UltraWinGrid
 			_dgv.CellPainting += OnCellPainting;
 			_dgv.Paint += OnGridPaint;
 			_dgv.ColumnHeaderMouseClick += OnColumnHeaderMouseClick;
-			_dgv.CellMouseDown += OnCellMouseDown;
+			_dgv.MouseDown += OnGridMouseDown;
 			_dgv.MouseUp += OnGridMouseUp;
 			_dgv.DataError += delegate (object s, DataGridViewDataErrorEventArgs e) { e.ThrowException = false; };
 			_dgv.Leave += delegate { if (ExitEditModeOnLeave) EndEditAndCommit(); };
@@ -549,9 +549,11 @@ namespace Infragistics.Win.UltraWinGrid
 			}
 		}
 
-		void OnCellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+		/// <summary>A header press starts a drag; Mono raises no CellMouseDown for header cells.</summary>
+		void OnGridMouseDown(object sender, MouseEventArgs e)
 		{
-			_dragColumn = e.RowIndex == -1 && e.Button == MouseButtons.Left && !GroupsShown ? ColumnOf(e.ColumnIndex) : null;
+			DataGridView.HitTestInfo hit = _dgv.HitTest(e.X, e.Y);
+			_dragColumn = hit.Type == DataGridViewHitTestType.ColumnHeader && e.Button == MouseButtons.Left && !GroupsShown ? ColumnOf(hit.ColumnIndex) : null;
 		}
 
 		/// <summary>A column header dropped on the group-by box groups the rows by that column.</summary>
