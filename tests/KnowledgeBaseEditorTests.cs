@@ -191,7 +191,7 @@ namespace WellChild.Tests
 			Open();
 
 			Assert.False(IsOpen);
-			Assert.Equal("Login Failed: You are missing one the following security keys:\n\nPROVIDER, VENZKBEDIT, VENZMGUI\n\nContact your site manager.  The application will now exit.", _seen.Single());
+			Assert.Equal("Login Failed: You are missing one of the following security keys:\n\nPROVIDER, VENZKBEDIT, VENZMGUI\n\nContact your site manager.  The application will now exit.", _seen.Single());
 		}
 
 		[Fact]

@@ -398,7 +398,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
             {
                 string[] keys = {"PROVIDER", "VENZKBEDIT", "VENZMGUI"};
                 if ( this.RemoteSession.User.HasSecurityKeys(keys).Count != keys.Length ) {
-                    MessageBox.Show( this, "You are missing one the following security keys:\n\n"+String.Join(", ",keys)+"\n\nContact your site manager.  The application will now exit." , "Login Failed" );
+                    MessageBox.Show( this, "You are missing one of the following security keys:\n\n"+String.Join(", ",keys)+"\n\nContact your site manager.  The application will now exit." , "Login Failed" );
                     this.Close();
                     return;
                 }
@@ -707,7 +707,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 			tool = new Infragistics.Win.UltraWinToolbars.StateButtonTool( "Filter" );
 			tool.SharedProps.Caption = "Filter";
 			tool.SharedProps.AppearancesLarge.Appearance.Image = ExtractEmbeddedImage( @"Icons\funnel.png" );
-			tool.SharedProps.ToolTipText = "Toggle Filter Fature";
+			tool.SharedProps.ToolTipText = "Toggle Filter Feature";
 			toolbarManager.Tools.Add(tool);
 
 			tool = new Infragistics.Win.UltraWinToolbars.StateButtonTool( "Group By" );
