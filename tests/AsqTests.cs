@@ -18,22 +18,11 @@ namespace WellChild.Tests
 	// The ASQ module (006) against the stand-in server, on a copy of the site data file.
 	public class AsqTests : IDisposable
 	{
-		readonly string _oldPath = RpmsServer.DataFilePath, _oldSignIn = RpmsServer.AutoSignIn;
-		readonly string _data = Path.Combine(Path.GetTempPath(), "asq-site-" + Path.GetRandomFileName() + ".xml");
-
-		public AsqTests()
-		{
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RpmsServer.DefaultFileName), _data);
-			RpmsServer.DataFilePath = _data;
-			RpmsServer.CloseAll();
-		}
+		readonly SiteCopy _site = new SiteCopy(Path.Combine(Path.GetTempPath(), "asq-site-" + Path.GetRandomFileName() + ".xml"));
 
 		public void Dispose()
 		{
-			RpmsServer.DataFilePath = _oldPath;
-			RpmsServer.AutoSignIn = _oldSignIn;
-			RpmsServer.CloseAll();
-			File.Delete(_data);
+			_site.Dispose();
 		}
 
 		// Signs in and selects the patient (chart number) and visit (IEN, "stub", or null for none).

@@ -14,44 +14,26 @@ using Xunit;
 namespace WellChild.Tests
 {
 	// The desktop window (005) against the stand-in server, on a copy of the site data file.
-	// Modal dialogs are answered by a timer that ticks inside their message loop: each new one is
-	// noted in _seen ("caption: message" for a message box, else its type name) and handed to _answer.
+	// Modal dialogs go to _answer; the ones seen are in _seen.
 	public class DesktopTests : IDisposable
 	{
-		readonly string _oldPath = RpmsServer.DataFilePath, _oldSignIn = RpmsServer.AutoSignIn;
-		readonly string _data = Path.Combine(Path.GetTempPath(), "desktop-site-" + Path.GetRandomFileName() + ".xml");
-		readonly Timer _timer = new Timer { Interval = 50 };
-		readonly HashSet<Form> _handled = new HashSet<Form>();
-		readonly List<string> _seen = new List<string>();
+		readonly SiteCopy _site = new SiteCopy(Path.Combine(Path.GetTempPath(), "desktop-site-" + Path.GetRandomFileName() + ".xml"));
+		readonly ModalDialogs _dialogs;
 		Action<Form> _answer = Cancel;
 		DesktopWindow _window;
 
+		List<string> _seen { get { return _dialogs.Seen; } }
+
 		public DesktopTests()
 		{
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RpmsServer.DefaultFileName), _data);
-			RpmsServer.DataFilePath = _data;
-			RpmsServer.CloseAll();
-			_timer.Tick += delegate
-			{
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && _handled.Add(f)).ToList())
-				{
-					string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
-					_seen.Add(text == null ? f.GetType().Name : f.Text + ": " + text);
-					// Answered outside the tick, so a box the answer opens is answered in turn.
-					f.BeginInvoke((Action)(() => _answer(f)));
-				}
-			};
-			_timer.Start();
+			_dialogs = new ModalDialogs(f => _answer(f));
 		}
 
 		public void Dispose()
 		{
-			_timer.Dispose();
+			_dialogs.Dispose();
 			_window?.Dispose();
-			RpmsServer.DataFilePath = _oldPath;
-			RpmsServer.AutoSignIn = _oldSignIn;
-			RpmsServer.CloseAll();
-			File.Delete(_data);
+			_site.Dispose();
 		}
 
 		static void Cancel(Form f) { f.DialogResult = DialogResult.Cancel; }
@@ -248,7 +230,7 @@ namespace WellChild.Tests
 				// Ok, then the refusal's box, then (the dialog still open) Cancel.
 				_answer = f =>
 				{
-					if (f != dialog) { Cancel(f); _handled.Remove(dialog); }
+					if (f != dialog) { Cancel(f); _dialogs.AnswerAgain(dialog); }
 					else if (_seen.Count == 1) Find<Button>(f, "okButton").PerformClick();
 					else Cancel(f);
 				};

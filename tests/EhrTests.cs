@@ -13,13 +13,6 @@ namespace WellChild.Tests
 	// change asked (Pending) and told (Committed) through the CSS stand-in's shared session.
 	public class EhrTests
 	{
-		static EhrTests()
-		{
-			// The runner shadow-copies the assemblies; the site data file stays in the build folder.
-			if (RpmsServer.DataFilePath == null)
-				RpmsServer.DataFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RpmsServer.DefaultFileName);
-		}
-
 		[Fact]
 		public void AsqControlCommitsPatientToHostedModuleAndAnswersPending()
 		{

@@ -25,17 +25,13 @@ namespace WellChild.Tests
 	// signed in as PROV1. The component is hosted in a shown form, as the desktop hosts it.
 	public class GrowthChartsTests : IDisposable
 	{
-		readonly string _oldPath = RpmsServer.DataFilePath, _oldSignIn = RpmsServer.AutoSignIn;
-		readonly string _data = Path.Combine(Path.GetTempPath(), "growth-site-" + Path.GetRandomFileName() + ".xml");
+		readonly SiteCopy _site = new SiteCopy(Path.Combine(Path.GetTempPath(), "growth-site-" + Path.GetRandomFileName() + ".xml"));
 		readonly WinFramework _framework;
 		Form _form;
 
 		public GrowthChartsTests()
 		{
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RpmsServer.DefaultFileName), _data);
-			RpmsServer.DataFilePath = _data;
 			RpmsServer.AutoSignIn = "PROV1;PROV1!";
-			RpmsServer.CloseAll();
 			_framework = WinFramework.CreateWithNetworkBroker(true);
 			Assert.True(_framework.CreateLoginProcess().AttemptUserInputLogin("Login", 3, false, null));
 		}
@@ -43,10 +39,7 @@ namespace WellChild.Tests
 		public void Dispose()
 		{
 			_form?.Dispose();
-			RpmsServer.DataFilePath = _oldPath;
-			RpmsServer.AutoSignIn = _oldSignIn;
-			RpmsServer.CloseAll();
-			File.Delete(_data);
+			_site.Dispose();
 		}
 
 		static object Field(object o, string name)
@@ -153,7 +146,7 @@ namespace WellChild.Tests
 			var component = Show();
 			var tabs = Select(component, "100104");
 			int before = Points(tabs.TabPages[0]).Count;
-			var server = RpmsServer.Open(_data);
+			var server = RpmsServer.Open(_site.Path);
 			server.Patient("1004").Add(new XElement("measurement", new XAttribute("daysAgo", "0"), new XAttribute("height", "111"), new XAttribute("weight", "19")));
 			_framework.LocalSession.EventServices.TriggerEvent("PCC.1004.MSR", "");
 			Pump();

@@ -16,49 +16,35 @@ using Xunit;
 namespace WellChild.Tests
 {
 	// The knowledge-base editor (009) against the stand-in server, on a copy of the site data file,
-	// with its settings in a temporary folder. Modal dialogs are answered by a timer ticking inside
-	// their message loop: each is noted in _seen ("caption: message" for a message box, else its
-	// type name) and handed to _answer.
+	// with its settings in a temporary folder. Modal dialogs are closed with what _answer gives;
+	// the ones seen are in _seen.
 	public class KnowledgeBaseEditorTests : IDisposable
 	{
-		readonly string _oldPath = RpmsServer.DataFilePath, _oldSignIn = RpmsServer.AutoSignIn;
 		readonly string _oldXdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "kb-" + Path.GetRandomFileName());
 		readonly string _data;
-		readonly Timer _timer = new Timer { Interval = 50 };
-		readonly HashSet<Form> _handled = new HashSet<Form>();
-		readonly List<string> _seen = new List<string>();
+		readonly SiteCopy _site;
+		readonly ModalDialogs _dialogs;
 		Func<Form, DialogResult> _answer = f => DialogResult.Cancel;
 		KnowledgeBaseEditorWindow _window;
+
+		List<string> _seen { get { return _dialogs.Seen; } }
 
 		public KnowledgeBaseEditorTests()
 		{
 			Directory.CreateDirectory(_dir);
 			_data = Path.Combine(_dir, "site.xml");
-			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RpmsServer.DefaultFileName), _data);
+			_site = new SiteCopy(_data);
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
-			RpmsServer.DataFilePath = _data;
 			RpmsServer.AutoSignIn = "PROV1;PROV1!";
-			RpmsServer.CloseAll();
-			_timer.Tick += delegate
-			{
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && _handled.Add(f)).ToList())
-				{
-					string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f);
-					_seen.Add(text == null ? f.GetType().Name : f.Text + ": " + text);
-					f.BeginInvoke((Action)(() => f.DialogResult = _answer(f)));
-				}
-			};
-			_timer.Start();
+			_dialogs = new ModalDialogs(f => f.DialogResult = _answer(f));
 		}
 
 		public void Dispose()
 		{
-			_timer.Dispose();
+			_dialogs.Dispose();
 			_window?.Dispose();
-			RpmsServer.DataFilePath = _oldPath;
-			RpmsServer.AutoSignIn = _oldSignIn;
-			RpmsServer.CloseAll();
+			_site.Dispose();
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldXdg);
 			Directory.Delete(_dir, true);
 		}
