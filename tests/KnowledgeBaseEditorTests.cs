@@ -249,8 +249,11 @@ namespace WellChild.Tests
 			_window.SaveChanges();
 			Assert.Equal("Successfully saved changes.", _seen.Last().TrimStart(':', ' '));
 			Assert.False(_window.ActiveEditor.HasChanges());
+			Func<bool> saveOnOpen = () => { typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Menu("RPMS", "Save").Parent, new object[] { EventArgs.Empty }); return Menu("RPMS", "Save").Enabled; };
+			Assert.False(saveOnOpen());
 
 			_window.ActiveEditor.Data.Rows[1]["ACTIVE"] = "NO";
+			Assert.True(saveOnOpen());
 			_answer = f => DialogResult.Cancel;
 			Menu("RPMS", "Refresh").PerformClick();
 			Assert.Equal("Cancel Changes: Is it OK to discard your changes?", _seen.Last());

@@ -119,7 +119,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 			// 
 			this.menuItem5.Index = 0;
 			this.menuItem5.Text = "Save";
-			this.menuItem5.Popup += new System.EventHandler(this.menuItem5_Popup);
+			this.menuItem1.Popup += new System.EventHandler(this.menuItem5_Popup);
 			this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
 			// 
 			// menuItem7

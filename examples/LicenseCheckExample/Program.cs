@@ -3,18 +3,14 @@ using GalvoZa.Xo.Components.ASQ.Nsis;
 
 namespace LicenseCheckExample
 {
-  // Runs the ASQ licence check on the folder named on the command line and prints the result.
+  // Starts the ASQ licence check as the installer does (prompt, folder dialog, scan), with the
+  // folder named on the command line (else the current directory) as the default, and prints the result.
   static class Program
   {
-    static int Main(string[] args)
+    [STAThread]
+    static void Main(string[] args)
     {
-      if (args.Length != 1)
-      {
-        Console.Error.WriteLine("usage: LicenseCheckExample.exe <folder>");
-        return 2;
-      }
-      Console.WriteLine(new LicenseCheck().ScanPathForAsqFiles(args[0]));
-      return 0;
+      Console.WriteLine(LicenseCheck.PromptForCd(args.Length > 0 ? args[0] : Environment.CurrentDirectory));
     }
   }
 }
