@@ -25,12 +25,14 @@ namespace WellChild.Tests
 			_site.Dispose();
 		}
 
-		// Signs in and selects the patient (chart number) and visit (IEN, "stub", or null for none).
+		// Signs in and selects the patient (chart number, or null for none) and visit (IEN, "stub", or null for none).
 		static WinFramework Session(string user, string chart, string visit)
 		{
 			RpmsServer.AutoSignIn = user;
 			var fw = WinFramework.CreateWithNetworkBroker(true);
 			Assert.True(fw.CreateLoginProcess().AttemptUserInputLogin("ASQ", 1, false, null));
+			if (chart == null)
+				return fw;
 			var patient = fw.FindPatients(chart, 1).Single();
 			fw.ChangePatient(patient);
 			if (visit != null)
@@ -94,15 +96,7 @@ namespace WellChild.Tests
 			Assert.Equal("Message:  Patient must be 1 to 66 months old.  No new results can be entered.",
 				ShowTab(Session("PROV1;PROV1!", "100105", "5041"), tab => Assert.False(Enabled(tab, "printQuestionaireButton"))));
 			Assert.Equal("Message:  New visit not selected.  No new results can be entered.", ShowTab(Session("PROV1;PROV1!", "100103", null)));
-			Assert.Equal("Message:  No patient selected.", ShowTab(WinFrameworkWithoutPatient()));
-		}
-
-		static WinFramework WinFrameworkWithoutPatient()
-		{
-			RpmsServer.AutoSignIn = "PROV1;PROV1!";
-			var fw = WinFramework.CreateWithNetworkBroker(true);
-			Assert.True(fw.CreateLoginProcess().AttemptUserInputLogin("ASQ", 1, false, null));
-			return fw;
+			Assert.Equal("Message:  No patient selected.", ShowTab(Session("PROV1;PROV1!", null, null)));
 		}
 
 		[Fact]
