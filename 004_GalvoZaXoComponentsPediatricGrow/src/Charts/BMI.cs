@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Percentile;
@@ -57,17 +58,17 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     }
                     
                     // Piece 0 is the visit date used for the percentile age, piece 1 is age in
-                    // months (the X value) and piece 6 is BMI. Any parse or index error drops
-                    // every point via the catch.
+                    // months (the X value) and piece 6 is BMI, blank when the record ends before
+                    // it. Any parse or index error drops every point via the catch.
                     var split = RpmsString.TildePeices(visitInfo);
-                    var visitEpoc = double.Parse(split[1]);
-                    var bmiStr = split[6];
+                    var visitEpoc = double.Parse(split[1], CultureInfo.InvariantCulture);
+                    var bmiStr = split.Length > 6 ? split[6] : "";
 
                     var label = MonthYearString(visitEpoc);
 
                     // Non-numeric BMI text skips only this visit. Visits before 24 months stay in
                     // Points but are not drawn, because the background starts at age 2.
-                    if (double.TryParse(bmiStr, out var bmi)) Points.Add(new ChartPoint(_bmiScale, visitEpoc, bmi)
+                    if (double.TryParse(bmiStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var bmi)) Points.Add(new ChartPoint(_bmiScale, visitEpoc, bmi)
                     {
                         Age = label,
                         Label = "BMI",

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Percentile;
@@ -67,17 +68,18 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     }
                     
                     // The pieces are: 0 visit date, 1 age in months, 2 weight in lb, 4 height in
-                    // inches, 6 head circumference in inches.
+                    // inches, 6 head circumference in inches (blank when a six-piece record ends
+                    // before it).
                     var ageInDays = ptInfo.AgeInDaysAsOfDate(split[0]);
-                    var ageInMonths = float.Parse(split[1]);
+                    var ageInMonths = float.Parse(split[1], CultureInfo.InvariantCulture);
                     var weight = split[2];
                     var heightStr = split[4];
-                    var circStr = split[6].Trim();
+                    var circStr = (split.Length > 6 ? split[6] : "").Trim();
                     var label = MonthYearString(ageInMonths);
 
                     // Head circumference is recorded in inches but plotted and scored in cm. A
                     // blank value skips only the FOC point, not the weight-for-length point.
-                    if (double.TryParse(circStr, out var circ))
+                    if (double.TryParse(circStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var circ))
                     {
                         var circCM = InchesToCms(circ);
                         Points.Add(new ChartPoint(_foc, ageInMonths, circCM){
@@ -91,7 +93,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
 
                     // Weight-for-length needs both weight and height. It is positioned by length,
                     // so visits at the same age can land far apart.
-                    if (double.TryParse(weight, out var lbs) && double.TryParse(heightStr, out var height))
+                    if (double.TryParse(weight, NumberStyles.Float, CultureInfo.InvariantCulture, out var lbs) && double.TryParse(heightStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var height))
                     {
                         var cms = InchesToCms(height);
                         var kgs = LbsToKgs(lbs);

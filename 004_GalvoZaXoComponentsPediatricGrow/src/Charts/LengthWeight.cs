@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Percentile;
@@ -139,13 +140,13 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     }
 
                     var ageInDays = ptInfo.AgeInDaysAsOfDate(split[0]);
-                    var ageInMonths = float.Parse(split[1]);
+                    var ageInMonths = float.Parse(split[1], CultureInfo.InvariantCulture);
                     // This must match the chosen scale's units. For example, 30 months stays 30 on
                     // the month scales, while 60 months becomes 5 on the 2–20 year scale.
                     var ageForScale = ptInfo.AgeInMonths < 36 ? ageInMonths : ageInMonths / 12f;
                     var weightStr = split[2];
                     var heightStr = split[4];
-                    var circStr = split[6];
+                    var circStr = split.Length > 6 ? split[6] : "";
                     // True on the younger charts. On the 2–20 chart it is true only after 24
                     // months, since that background starts at age 2.
                     var graphPoints = _hideFirstTwoYears ? ageInMonths > 24 : true;
@@ -154,7 +155,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     // Weight is stored in pounds and converted to kg for plotting and percentile.
                     // It uses a triangle so it is distinguishable from height in the shared
                     // legend.
-                    if (double.TryParse(weightStr, out var lbs))
+                    if (double.TryParse(weightStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var lbs))
                     {
                         var kgs = LbsToKgs(lbs);
                         Points.Add(new ChartPoint(_weightScale, ageForScale, kgs){
@@ -170,7 +171,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
 
                     // Height is stored in inches and converted to cm. A non-numeric value skips
                     // only the height point.
-                    if (double.TryParse(heightStr, out var height))
+                    if (double.TryParse(heightStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var height))
                     {
                         var cms = InchesToCms(height);
                         Points.Add(new ChartPoint(_lengthScale, ageForScale, cms){

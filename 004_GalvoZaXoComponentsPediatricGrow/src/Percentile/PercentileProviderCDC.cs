@@ -1,6 +1,7 @@
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -231,18 +232,18 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         /// <summary>
         /// Example: Agemos 24.5 gives ID 49.
         /// </summary>
-        private void _handleAge(StatRecord r, string value) => r.ID = (int)Math.Round(double.Parse(value) * 2);
+        private void _handleAge(StatRecord r, string value) => r.ID = (int)Math.Round(double.Parse(value, CultureInfo.InvariantCulture) * 2);
 
-        private void _handleLambda(StatRecord r, string value) => r.Lambda = double.Parse(value);
+        private void _handleLambda(StatRecord r, string value) => r.Lambda = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleMu(StatRecord r, string value) => r.Mu = double.Parse(value);
+        private void _handleMu(StatRecord r, string value) => r.Mu = double.Parse(value, CultureInfo.InvariantCulture);
 
         /// <summary>
         /// Only "1" is male; every other value is taken as female.
         /// </summary>
         private void _handleSex(StatRecord r, string value) => r.Sex = (value == "1") ? Sex.Male : Sex.Female;
 
-        private void _handleSigma(StatRecord r, string value) => r.Sigma = double.Parse(value);
+        private void _handleSigma(StatRecord r, string value) => r.Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
         /// <summary>
         /// Blends L, M and S with weight fractionr1 on r1, which should lie between 0 and 1. ID is
