@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using GalvoZa.BMXNet.Model;
@@ -167,13 +169,20 @@ namespace WellChild.Tests
 			var info = Info("100104", 60);
 			var chart = new LengthWeight(info);
 			chart.LoadBackgroundImage();
-			chart.BuildChart(new[] { "2022-01-05~24~27.3~~34.3~~16.4", "2023-01-05~36~31.5~~37.6~", "2025-01-05~60~40.6~~43.3~~15.2" }, info);
+			// A six-piece record (no seventh piece) still gives its points; a five-piece one is skipped.
+			chart.BuildChart(new[] { "2022-01-05~24~27.3~~34.3~~16.4", "2023-01-05~36~31.5~~37.6~", "2024-01-05~48~35~~40", "2025-01-05~60~40.6~~43.3~~15.2" }, info);
 			Assert.True(chart.WasSuccessful);
-			Assert.Equal(new[] { "Weight", "Height", "Weight", "Height" }, chart.Points.Select(p => p.Label));
-			Assert.Equal(new[] { false, false, true, true }, chart.Points.Select(p => p.DisplayOnGraph));
-			Assert.Equal(ChartPointShape.Triangle, chart.Points[2].Shape);
-			Assert.Equal("18.4 kg, 40.6 lbs", chart.Points[2].LabelX);
-			Assert.Equal("5 yrs - Weight", chart.Points[2].LabelY);
+			Assert.Equal(new[] { "Weight", "Height", "Weight", "Height", "Weight", "Height" }, chart.Points.Select(p => p.Label));
+			Assert.Equal(new[] { false, false, true, true, true, true }, chart.Points.Select(p => p.DisplayOnGraph));
+			Assert.Equal(ChartPointShape.Triangle, chart.Points[4].Shape);
+			Assert.Equal("18.4 kg, 40.6 lbs", chart.Points[4].LabelX);
+			Assert.Equal("5 yrs - Weight", chart.Points[4].LabelY);
+			// Without its head circumference piece a visit keeps its weight-for-length point.
+			var infant = Info("100101", 6);
+			var head = new HeadCircumferenceAndWFL(infant);
+			head.LoadBackgroundImage();
+			head.BuildChart(new[] { "2025-01-05~2~11~~22.4~" }, infant);
+			Assert.Equal(new[] { "Weight-for-Length" }, head.Points.Select(p => p.Label));
 		}
 
 		[Fact]
@@ -281,6 +290,19 @@ namespace WellChild.Tests
 			// Unknown birth date (age -1) and ages past the table's end.
 			Assert.Equal("Percentile: Not available", PercentileService.GetWeightText(Sex.Male, -1, 10));
 			Assert.Equal("Percentile: Not available", PercentileService.GetWeightText(Sex.Male, 5000, 10));
+			// The file reads the same where the decimal separator is a comma.
+			var culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				Reset();
+				Assert.Equal("Percentile: 84%", PercentileService.GetLengthText(Sex.Female, 100, 11));
+				Assert.Equal("Percentile: 84%", PercentileService.GetWeightText(Sex.Male, 1200, 22));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -2,6 +2,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 {
 	using System;
 	using System.Drawing;
+	using System.Globalization;
 
 	/// <summary>
 	/// Plots weight and height from each visit onto one background image; both points of a visit
@@ -41,10 +42,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 						continue;
 					// A non-numeric age throws here, and the catch then discards the points for
 					// every visit, not just this one.
-					float visitAge = float.Parse(peices[1]);
+					float visitAge = float.Parse(peices[1], CultureInfo.InvariantCulture);
 					string visitWeightInLB = peices[2];
 					string visitHeightInInches = peices[4];
-					string visitHeadCircumferenceInCM = peices[6];
+					string visitHeadCircumferenceInCM = peices.Length > 6 ? peices[6] : "";
 
 					// Months map linearly to pixels; for example, 24 months gives 7 + 24 * 18.1 /
 					// 12 = 43.2.
@@ -55,7 +56,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 						double visitWeightInLBValue = 0;
 						// An empty or unparsable weight skips only the weight point; the height
 						// point of the same visit is still added.
-						if (double.TryParse(visitWeightInLB, out visitWeightInLBValue))
+						if (double.TryParse(visitWeightInLB, NumberStyles.Float, CultureInfo.InvariantCulture, out visitWeightInLBValue))
 						{
 							visitWeightInCM = this.LbsToKgs(visitWeightInLBValue);
 
@@ -79,7 +80,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					{
 						double visitHeightInCM;
 						double visitHeightInInchesValue = 0;
-						if (double.TryParse(visitHeightInInches, out visitHeightInInchesValue))
+						if (double.TryParse(visitHeightInInches, NumberStyles.Float, CultureInfo.InvariantCulture, out visitHeightInInchesValue))
 						{
 							visitHeightInCM = this.InchesToCms(visitHeightInInchesValue);
 
@@ -142,19 +143,19 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 			{
 				foreach (string visitPeices in visitsInfo)
 				{
-					// Empty entries are skipped, but there is no field count check, so a short
-					// entry throws and ends in the catch.
+					// Empty entries are skipped, but there is no field count check, so an entry
+					// without an age throws and ends in the catch; a missing BMI field reads blank.
 					if (visitPeices.Length == 0)
 						continue;
 					string[] peices = RpmsString.TildaPeices(visitPeices);
-					float visitAge = float.Parse(peices[1]);
-					string visitBMI = peices[6];
+					float visitAge = float.Parse(peices[1], CultureInfo.InvariantCulture);
+					string visitBMI = peices.Length > 6 ? peices[6] : "";
 
 					// For example, 60 months gives -4.8 + 60 * 15.73 / 12 = 73.85.
 					float canvasWidth = -4.8f + visitAge * 15.73f / 12f;
 
 					float bmi = 0;
-					if (float.TryParse(visitBMI, out bmi))
+					if (float.TryParse(visitBMI, NumberStyles.Float, CultureInfo.InvariantCulture, out bmi))
 					{
 						// For example, a BMI of 16 gives 538 - 232.64 = 305.36.
 						float canvasHeight = 538f - bmi * 14.54f;
@@ -169,10 +170,11 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
-				// Failed is not called here, so WasSuccessful keeps its value; all points,
-				// including those from earlier calls, are dropped.
+				// Recording the failure makes WasSuccessful false; all points, including those
+				// from earlier calls, are dropped.
+				this.Failed(e);
 				this.Points.Clear();
 			}
 		}
@@ -208,15 +210,15 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					string[] peices = RpmsString.TildaPeices(visitPeices);
 					if (peices.Length < 6)
 						continue;
-					float visitAge = float.Parse(peices[1]);
-					string visitHeadCircumferenceInCM = peices[6].Trim();
+					float visitAge = float.Parse(peices[1], CultureInfo.InvariantCulture);
+					string visitHeadCircumferenceInCM = (peices.Length > 6 ? peices[6] : "").Trim();
 
 					double headCircumferenceInCM;
 					double headCircumferenceInByValueHolder = 0;
 					double headCircumferenceInCMValueHolder = 0;
 					// The field is parsed as inches: y comes from the InchesToCms result, and the
 					// caption labels the raw value with InchLabel.
-					if (double.TryParse(visitHeadCircumferenceInCM, out headCircumferenceInByValueHolder))
+					if (double.TryParse(visitHeadCircumferenceInCM, NumberStyles.Float, CultureInfo.InvariantCulture, out headCircumferenceInByValueHolder))
 					{
 						headCircumferenceInCMValueHolder = this.InchesToCms(headCircumferenceInByValueHolder);
 						// For example, 12 months gives 41 + 93 = 134.
@@ -236,8 +238,9 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				this.Failed(e);
 				this.Points.Clear();
 			}
 		}
@@ -275,10 +278,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					string[] peices = RpmsString.TildaPeices(visitPeices);
 					if (peices.Length < 6)
 						continue;
-					float visitAge = float.Parse(peices[1]);
+					float visitAge = float.Parse(peices[1], CultureInfo.InvariantCulture);
 					string visitWeightInLB = peices[2];
 					string visitHeightInInches = peices[4];
-					string visitHeadCircumferenceInCM = peices[6];
+					string visitHeadCircumferenceInCM = peices.Length > 6 ? peices[6] : "";
 
 					// For example, 12 months gives 44 + 107.4 = 151.4.
 					float canvasWidth = 44 + visitAge * 8.95f;
@@ -286,7 +289,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					{
 						double visitWeightInCM;
 						double visitWeightInLBValue = 0;
-						if (double.TryParse(visitWeightInLB, out visitWeightInLBValue))
+						if (double.TryParse(visitWeightInLB, NumberStyles.Float, CultureInfo.InvariantCulture, out visitWeightInLBValue))
 						{
 							visitWeightInCM = this.LbsToKgs(visitWeightInLBValue);
 
@@ -305,7 +308,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					{
 						double visitHeightInCM;
 						double visitHeightInInchesValue = 0;
-						if (double.TryParse(visitHeightInInches, out visitHeightInInchesValue))
+						if (double.TryParse(visitHeightInInches, NumberStyles.Float, CultureInfo.InvariantCulture, out visitHeightInInchesValue))
 						{
 							visitHeightInCM = this.InchesToCms(visitHeightInInchesValue);
 

@@ -311,7 +311,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
         graphics.DrawString(this.ActivePoint.LabelX, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 69);
         graphics.DrawString(this.ActivePoint.LabelY, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 87);
         graphics.DrawString(this.ActivePoint.Percentile, userPixelFont, Brushes.Blue, this.ActivePoint.Coordinate.X - 15, this.ActivePoint.Coordinate.Y - 51);
+        tinyWhitePen.Dispose();
+        userPixelFont.Dispose();
       }
+      circlePen.Dispose();
     }
 
     protected void DrawCircle(Graphics aGraphics, Pen aPen, float xCenter, float yCenter, float radius)
@@ -348,16 +351,16 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
                   .GetManifestResourceStream("GalvoZa.Xo.Components.PediatricGrowthChart.Images." + aString);
 
       Image anImage = Image.FromStream(imageStream);
-      imageStream.Close();
 
-      // The image is copied into a 32bpp bitmap so the result no longer depends on the closed
-      // stream, and so Graphics.FromImage can draw on it, which GDI+ refuses for indexed GIF
-      // formats. (Mono's PictureBox leaves a 24bpp image blank on its first paint.)
+      // The image is copied into a 32bpp bitmap so the result no longer depends on the stream,
+      // which stays open until the copy is drawn, and so Graphics.FromImage can draw on it, which
+      // GDI+ refuses for indexed GIF formats. (Mono's PictureBox leaves a 24bpp image blank on its first paint.)
       Bitmap bitmap = new Bitmap(anImage.Width, anImage.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
       Graphics g = Graphics.FromImage(bitmap);
       g.DrawImage(anImage, 0, 0);
       g.Dispose();
       anImage.Dispose();
+      imageStream.Close();
 
       return bitmap;
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Percentile;
@@ -56,17 +57,17 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     var w = RpmsString.TildePeices(visit);
 
                     // Pieces used: 0 is passed to AgeInDaysAsOfDate for the percentile, 1 is age
-                    // in months and 6 is BMI. A non-numeric age, or a visit with fewer than seven
-                    // pieces, throws into the catch below.
-                    var eventAge = double.Parse(w[1]);
+                    // in months and 6 is BMI, blank when the visit ends before it. A non-numeric or
+                    // missing age throws into the catch below.
+                    var eventAge = double.Parse(w[1], CultureInfo.InvariantCulture);
                     // Visits under 24 months stay in the list but are not plotted, because the X
                     // axis starts at 24.
                     var displayOnGraph = eventAge >= 24;
-                    var bmi = w[6];
+                    var bmi = w.Length > 6 ? w[6] : "";
                     var age = MonthYearString(eventAge);
 
                     // A non-numeric BMI skips only this visit.
-                    if (double.TryParse(bmi, out var doubleRes))
+                    if (double.TryParse(bmi, NumberStyles.Float, CultureInfo.InvariantCulture, out var doubleRes))
                         Points.Add(
                             new ChartPoint(_bmiScale, eventAge, doubleRes)
                             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Percentile;
@@ -68,21 +69,21 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                 {
                     var w = RpmsString.TildePeices(visit);
 
-                    // Visits with fewer than seven pieces are skipped.
-                    if (w.Length < 7) continue;
+                    // Visits with fewer than six pieces are skipped.
+                    if (w.Length < 6) continue;
 
                     // Pieces used: 0 is the date for age in days, 1 is age in months and 2 is
                     // weight in pounds. Piece 4 (foc) is the inch length used as the
                     // weight-for-length X value, and piece 6 (force) is head circumference in
-                    // inches.
+                    // inches, blank when the visit ends before it.
                     var age = ptInfo.AgeInDaysAsOfDate(w[0]);
-                    var m = float.Parse(w[1]);
+                    var m = float.Parse(w[1], CultureInfo.InvariantCulture);
                     var lbs = w[2];
                     var foc = w[4];
-                    var force = w[6].Trim();
+                    var force = (w.Length > 6 ? w[6] : "").Trim();
                     var ageStr = MonthYearString(m);
 
-                    if (double.TryParse(force, out var dFoc))
+                    if (double.TryParse(force, NumberStyles.Float, CultureInfo.InvariantCulture, out var dFoc))
                     {
                         // Head circumference arrives in inches but is plotted and ranked in
                         // centimetres.
@@ -101,7 +102,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     }
 
                     // if requirements for weight-for-length are met, calculate and add in
-                    if (!double.TryParse(lbs, out var dLbs) || !double.TryParse(foc, out var dFoc2)) continue;
+                    if (!double.TryParse(lbs, NumberStyles.Float, CultureInfo.InvariantCulture, out var dLbs) || !double.TryParse(foc, NumberStyles.Float, CultureInfo.InvariantCulture, out var dFoc2)) continue;
 
                     // The X value of this point is a length in cm, not an age; the weight is
                     // converted from pounds to kg.

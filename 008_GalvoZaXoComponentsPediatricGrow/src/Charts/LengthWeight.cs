@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Logging;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using GalvoZa.Xo.Components.PediatricGrowthChart.Percentile;
@@ -152,22 +153,22 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                 {
                     var w = RpmsString.TildePeices(visit);
 
-                    // Visits with fewer than seven pieces are skipped.
-                    if (w.Length < 7) continue;
+                    // Visits with fewer than six pieces are skipped.
+                    if (w.Length < 6) continue;
 
                     // Pieces used: 0 is the date for age in days, 1 is age in months, 2 is weight
                     // in pounds and 4 is length in inches.
                     var age = ptInfo.AgeInDaysAsOfDate(w[0]);
                     // float.Parse throws on a non-numeric age, and the catch then empties the
                     // whole chart.
-                    var monthsLen = float.Parse(w[1]);
+                    var monthsLen = float.Parse(w[1], CultureInfo.InvariantCulture);
                     // Uses the same 36-month test as the constructor, so X matches the chosen
                     // chart: 30 months stays 30 on the 0–36 chart, while 42 months becomes 3.5
                     // years on the 2–20 chart.
                     var yearsLen = ptInfo.AgeInMonths < 36 ? monthsLen : monthsLen / 12;
                     var weight = w[2];
                     var length = w[4];
-                    var bmi = w[6];
+                    var bmi = w.Length > 6 ? w[6] : "";
                     // Only the 2–20 chart hides points, and a visit at exactly 24 months is hidden
                     // too. Hidden points remain in the list.
                     var isDisplayedDoubleValue = _hideFirstTwoYears ? monthsLen > 24 : true;
@@ -175,7 +176,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
 
                     // A weight without a numeric length still gets its point; the length test
                     // below skips only the height point.
-                    if (double.TryParse(weight, out var dWeight))
+                    if (double.TryParse(weight, NumberStyles.Float, CultureInfo.InvariantCulture, out var dWeight))
                     {
                         // Inputs are pounds and inches, while points and percentiles use kg and
                         // cm.
@@ -195,7 +196,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                         Points.Add(chartPointWeight);
                     }
 
-                    if (!double.TryParse(length, out var dLength)) continue;
+                    if (!double.TryParse(length, NumberStyles.Float, CultureInfo.InvariantCulture, out var dLength)) continue;
 
                     var cm = InchesToCms(dLength);
 

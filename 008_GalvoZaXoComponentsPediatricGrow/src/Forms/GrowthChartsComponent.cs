@@ -153,9 +153,9 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Forms {
                                 string[] lines = RpmsString.PipePieces(rawVisitData);
                                 var ptInfo = new PatientInfo(Context.Patient, RemoteSession);
                                 // This replaces the Age * 12 estimate from the PatientInfo
-                                // constructor with the server's value. float.Parse uses the
-                                // current culture.
-                                ptInfo.AgeInMonths = float.Parse(ageInMonthsRaw[1]);
+                                // constructor with the server's value, whose decimals use "."
+                                // whatever the machine's culture.
+                                ptInfo.AgeInMonths = float.Parse(ageInMonthsRaw[1], System.Globalization.CultureInfo.InvariantCulture);
                                 charts = BuildCharts(ptInfo, lines);
                             }
                         }
@@ -438,6 +438,13 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Forms {
         protected override void Dispose(bool disposing) {
             if (disposing && (components != null)) {
                 components.Dispose();
+            }
+            // Startup's handlers and the vitals subscription must not reach a disposed component.
+            if (disposing && Context != null) {
+                Context.Changed -= Context_Changed;
+                LocalSession.EventServices.RefreshRequested -= Session_RefreshRequested;
+                LocalSession.EventServices.ApplicationEvent -= Session_ApplicationEvent;
+                ClearCurrentVitalsSubscription();
             }
             base.Dispose(disposing);
             // This runs even when disposing is false.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -193,16 +194,16 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         
         /// <summary>
         /// Agemos is in months, so doubling gives the half-month key, e.g. 24.5 becomes 49.
-        /// double.Parse uses the current culture's decimal separator.
+        /// The file's decimals use "." whatever the machine's culture.
         /// </summary>
-        private void _handleAge(StatRecord r, string value) => r.ID = (int)Math.Round(double.Parse(value) * 2); // double conversion
-        private void _handleLambda(StatRecord r, string value) => r.Lambda = double.Parse(value);
-        private void _handleMu(StatRecord r, string value) => r.Mu = double.Parse(value);
+        private void _handleAge(StatRecord r, string value) => r.ID = (int)Math.Round(double.Parse(value, CultureInfo.InvariantCulture) * 2); // double conversion
+        private void _handleLambda(StatRecord r, string value) => r.Lambda = double.Parse(value, CultureInfo.InvariantCulture);
+        private void _handleMu(StatRecord r, string value) => r.Mu = double.Parse(value, CultureInfo.InvariantCulture);
         /// <summary>
         /// A Sex cell of "1" becomes enum value 1, and any other text becomes 2.
         /// </summary>
         private void _handleSex(StatRecord r, string value) => r.Sex = (Sex)(value == "1" ? 1 : 2);
-        private void _handleSigma(StatRecord r, string value) => r.Sigma = double.Parse(value);
+        private void _handleSigma(StatRecord r, string value) => r.Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
         /// <summary>
         /// L, M and S blend linearly. ID is the rounded midpoint of both keys, e.g. 47 and 49 give

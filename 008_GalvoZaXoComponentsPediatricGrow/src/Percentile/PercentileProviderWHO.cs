@@ -1,5 +1,6 @@
 using GalvoZa.Xo.Components.PediatricGrowthChart.Model;
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -187,53 +188,52 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         }
 
         /// <summary>
-        /// int.Parse and double.Parse use the current culture, so the file's number format must
-        /// match the machine's.
+        /// The file's decimals use "." whatever the machine's culture.
         /// </summary>
         private void _handleAge(StatRecordUnified r, string value) => r.AgeDays = int.Parse(value);
 
-        private void _handleBmiL(StatRecordUnified r, string value) => r.Bmi_Lambda = double.Parse(value);
+        private void _handleBmiL(StatRecordUnified r, string value) => r.Bmi_Lambda = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleBmiM(StatRecordUnified r, string value) => r.Bmi_Mu = double.Parse(value);
+        private void _handleBmiM(StatRecordUnified r, string value) => r.Bmi_Mu = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleBmiS(StatRecordUnified r, string value) => r.Bmi_Sigma = double.Parse(value);
+        private void _handleBmiS(StatRecordUnified r, string value) => r.Bmi_Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleFocL(StatRecordUnified r, string value) => r.Head_Lambda = double.Parse(value);
+        private void _handleFocL(StatRecordUnified r, string value) => r.Head_Lambda = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleFocM(StatRecordUnified r, string value) => r.Head_Mu = double.Parse(value);
+        private void _handleFocM(StatRecordUnified r, string value) => r.Head_Mu = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleFocS(StatRecordUnified r, string value) => r.Head_Sigma = double.Parse(value);
+        private void _handleFocS(StatRecordUnified r, string value) => r.Head_Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleLenL(StatRecordUnified r, string value) => r.Length_Lambda = double.Parse(value);
+        private void _handleLenL(StatRecordUnified r, string value) => r.Length_Lambda = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleLenM(StatRecordUnified r, string value) => r.Length_Mu = double.Parse(value);
+        private void _handleLenM(StatRecordUnified r, string value) => r.Length_Mu = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleLenS(StatRecordUnified r, string value) => r.Length_Sigma = double.Parse(value);
+        private void _handleLenS(StatRecordUnified r, string value) => r.Length_Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
         /// <summary>
         /// A column value of "1" is male; every other value is female.
         /// </summary>
         private void _handleSex(StatRecordUnified r, string value) => r.Sex = ((value == "1") ? Sex.Male : Sex.Female);
 
-        private void _handleWeiL(StatRecordUnified r, string value) => r.Weight_Lambda = double.Parse(value);
+        private void _handleWeiL(StatRecordUnified r, string value) => r.Weight_Lambda = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleWeiM(StatRecordUnified r, string value) => r.Weight_Mu = double.Parse(value);
+        private void _handleWeiM(StatRecordUnified r, string value) => r.Weight_Mu = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleWeiS(StatRecordUnified r, string value) => r.Weight_Sigma = double.Parse(value);
+        private void _handleWeiS(StatRecordUnified r, string value) => r.Weight_Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleWflL(StatRecord r, string value) => r.Lambda = double.Parse(value);
+        private void _handleWflL(StatRecord r, string value) => r.Lambda = double.Parse(value, CultureInfo.InvariantCulture);
 
         private void _handleWflLen(StatRecord r, string value)
         {
             // This uses the same index formula as the lookup: "65.3" becomes 653 mm, and minus 450
             // gives slot 203. Rounding before the cast keeps a product like 652.9999 from
             // truncating to slot 202.
-            r.ID = (int)((Math.Round(double.Parse(value) * 10.0)) - 450.0);
+            r.ID = (int)((Math.Round(double.Parse(value, CultureInfo.InvariantCulture) * 10.0)) - 450.0);
         }
 
-        private void _handleWflM(StatRecord r, string value) => r.Mu = double.Parse(value);
+        private void _handleWflM(StatRecord r, string value) => r.Mu = double.Parse(value, CultureInfo.InvariantCulture);
 
-        private void _handleWflS(StatRecord r, string value) => r.Sigma = double.Parse(value);
+        private void _handleWflS(StatRecord r, string value) => r.Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
         private void _handleWflSex(StatRecord r, string value) => r.Sex = ((value == "1") ? Sex.Male : Sex.Female);
 
