@@ -194,6 +194,16 @@ namespace WellChild.Tests
 			Assert.Equal(new[] { "SelectVisitDialog" }, _seen);
 		}
 
+		[Fact]
+		public void PatientSearchThatFailsKeepsNoPatientAndTheListRepainting()
+		{
+			Open("PROV1;PROV1!");
+			RpmsServer.Open(_site.Path).Root.Element("patients").Remove();
+			var combo = Search("100101");
+			Assert.False((bool)typeof(ComboBox).GetField("suspend_ctrlupdate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(combo));
+			Assert.False(_window.Context.HasPatient);
+		}
+
 		// The visit dialog as DoFindVisit opens it, for the patient with chart number 100102.
 		SelectVisitDialog VisitDialog()
 		{

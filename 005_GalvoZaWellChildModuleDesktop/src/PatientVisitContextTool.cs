@@ -249,8 +249,9 @@ namespace GalvoZa.WellChildModule.Desktop
                 findPatientButton.Enabled = false;
                 {
                     string ppn = patientCombo.Text.Trim();
-                    patientCombo.BeginUpdate();
                     List<Patient> pats = Framework.FindPatients(ppn.ToUpper(), 40);
+                    // Begun after the search, so a failed search leaves the list repainting.
+                    patientCombo.BeginUpdate();
                     // Patient items show their PatientName. The combo is Sorted, so they appear in
                     // name order rather than search order.
                     patientCombo.DisplayMember = "PatientName";
@@ -288,10 +289,11 @@ namespace GalvoZa.WellChildModule.Desktop
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any search failure leaves no patient selected, and no message is shown.
+                // Any search failure leaves no patient selected and is shown.
                 Framework.ChangePatient(null);
+                MessageBox.Show(ex.Message, "Unable to find patient");
             }
             finally
             {

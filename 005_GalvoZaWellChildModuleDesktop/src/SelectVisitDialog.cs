@@ -214,8 +214,9 @@ namespace GalvoZa.WellChildModule.Desktop
 
         private void visitListBox_DoubleClick(object sender, System.EventArgs e)
 		{
-            // Double-click goes through the same path as OK, including the failure message.
-            okButton_Click(null, null);
+            // Double-click goes through the same path as OK, including the failure message, and
+            // does nothing while OK is disabled.
+            okButton.PerformClick();
 		}
 	}
 }
