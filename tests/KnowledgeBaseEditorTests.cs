@@ -264,7 +264,15 @@ namespace WellChild.Tests
 			Assert.Equal("NO", _window.ActiveEditor.Data.Rows[0]["ACTIVE"]);
 			Assert.Same(_window.ActiveEditor.Data, GridSource);
 
+			// Exit with Yes (save) when the save fails keeps the window and the changes.
 			_window.ActiveEditor.Data.Rows[1]["ACTIVE"] = "NO";
+			RpmsServer.Open(_data).Root.Descendants("item").Where(i => (string)i.Attribute("code") == (string)_window.ActiveEditor.Data.Rows[1]["CODE"]).Remove();
+			_answer = f => DialogResult.Yes;
+			Menu("RPMS", "E&xit").PerformClick();
+			Assert.Equal("Unable to save changes.", _seen.Last().TrimStart(':', ' '));
+			Assert.True(IsOpen);
+			Assert.True(_window.ActiveEditor.HasChanges());
+
 			_answer = f => f is EditorSelectionDialog ? DialogResult.Cancel : DialogResult.No;
 			Menu("RPMS", "Change Editor...").PerformClick();
 			Assert.Equal("Closing Editor: Do you want to save the changes?", _seen[_seen.Count - 2]);

@@ -172,8 +172,8 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 
         private void editorListBox_DoubleClick(object sender, System.EventArgs e)
         {
-            // A double-click on the list acts exactly like Ok.
-            okButton_Click(sender, e);
+            // A double-click on the list acts exactly like Ok, and does nothing while Ok is disabled.
+            okButton.PerformClick();
         }
 
         public bool AutoOpen

@@ -569,6 +569,8 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 				                UpdateCues();
 				                Cursor = Cursors.Default;
 				        }
+				        // A failed save keeps the editor and its changes open.
+				        if (ActiveEditor.HasChanges()) return false;
 
 				        this.ActiveEditor = new NoEditor();
 				        return true;
