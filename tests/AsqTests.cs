@@ -103,9 +103,14 @@ namespace WellChild.Tests
 		public void ScoringDialogSavesTodaysScores()
 		{
 			var fw = Session("PROV1;PROV1!", "100103", "5021");
+			// A stored "*" cutoff loads as a blank cell, which no score is at or below.
+			var server = RpmsServer.Open(_site.Path);
+			var startTx = server.Tables["VEN ASQ START TX"];
+			server.Tables["VEN ASQ START TX"] = call => { DataTable t = startTx(call); t.Select("[VISIT IEN] = '5021'")[0]["SOCIAL CUTOFF"] = "*"; return t; };
 			using (var dialog = new AsqScoringDialog { Profile = Profile(fw) })
 			{
 				dialog.Show();
+				Assert.Equal(Color.LightGray, ((UltraGrid)dialog.Controls.Find("grid", true)[0]).Rows[0].Cells["SOCIAL CUTOFF"].Appearance.BackColor);
 				dialog.InputScoresRow["COMMUNICATION"] = "25";
 				Assert.True(dialog.FlushData());
 			}

@@ -114,8 +114,8 @@ namespace GalvoZa.Xo.Components.ASQ
                     if (ProfileStatus == 1 || ProfileStatus == 4)
                     {
                         // Only the first row is read. An empty or null table, a missing column, or
-                        // a cutoff that does not parse in the current culture throws and ends in
-                        // the catch as false.
+                        // a cutoff that does not parse (with "." as its separator) throws and ends
+                        // in the catch as false.
                         DataRow firstRow = ResultTable.Rows[0];
 
                         string[] labels = new string[] {
@@ -131,7 +131,7 @@ namespace GalvoZa.Xo.Components.ASQ
                             string cuttOffLabel = label + " CUTOFF";
 
                             decimal currentValue = ParseValidValue(firstRow[label].ToString());
-                            decimal cutOffValue = decimal.Parse(firstRow[cuttOffLabel].ToString());
+                            decimal cutOffValue = decimal.Parse(firstRow[cuttOffLabel].ToString(), CultureInfo.InvariantCulture);
 
                             // The >= 0 test drops the -1 (blank) and -2 (unparseable) codes from
                             // ParseValidValue, so only real scores can trip a cutoff. The first

@@ -823,6 +823,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
                         // No program opens PDFs here (Mono without a viewer); the file is written.
                         Console.Error.WriteLine("No PDF viewer to open " + aPdf.Outfile);
                     }
+                    scanner.Dispose();
                 }
                 else
                 {

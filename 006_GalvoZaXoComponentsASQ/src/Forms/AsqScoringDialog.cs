@@ -477,15 +477,16 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
         /// <summary>
         /// Cutoff text may be wrapped in parentheses, for example "(30.5)". These are stripped
         /// first because NumberStyles.Any would read them as a negative number. The separator is
-        /// fixed to "." so "30.5" parses the same under any culture. The text must hold a number,
-        /// or decimal.Parse throws.
+        /// fixed to "." so "30.5" parses the same under any culture. A blank cutoff (a stored "*")
+        /// or other text that holds no number gives -1, which no score is at or below.
         /// </summary>
         private decimal ParseCutoffValue(string p) {
             string val = p.Replace("(", "").Replace(")", "");
             System.Globalization.NumberFormatInfo nFormat = new System.Globalization.NumberFormatInfo();
             nFormat.NumberDecimalDigits = 2;
             nFormat.NumberDecimalSeparator = ".";
-            return decimal.Parse(val, System.Globalization.NumberStyles.Any, nFormat);
+            decimal cutoff;
+            return decimal.TryParse(val, System.Globalization.NumberStyles.Any, nFormat, out cutoff) ? cutoff : -1;
             }
 
         #region "event listeners"

@@ -52,6 +52,8 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
                             // Since the lib won't assign it, do it manually
                             resultPage.Rotate = 0;
 
+                            // The page content is finished before the document is closed.
+                            gfx.Dispose();
                             resultDoc.Close();
 
                             return true;

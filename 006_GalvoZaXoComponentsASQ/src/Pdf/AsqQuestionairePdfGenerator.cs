@@ -143,9 +143,8 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
                     {
                         using (var monthInfoStream = OpenPdfStream(profile.Asq))
                         {
-                            var pageOneDoc = PdfReader.Open(parentInfoStream, PdfDocumentOpenMode.Import);
-                            var pageMonthDoc = PdfReader.Open(monthInfoStream, PdfDocumentOpenMode.Import);
-
+                            using (var pageOneDoc = PdfReader.Open(parentInfoStream, PdfDocumentOpenMode.Import))
+                            using (var pageMonthDoc = PdfReader.Open(monthInfoStream, PdfDocumentOpenMode.Import))
                             using (var xgfx = XGraphics.FromPdfPage(resultDoc.AddPage(pageOneDoc.Pages[0])))
                             {
                                 int pages = pageMonthDoc.PageCount;

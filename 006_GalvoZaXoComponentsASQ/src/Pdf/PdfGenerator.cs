@@ -44,15 +44,15 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
         private string _sourceDirectory = ".";
 
         /// <summary>
-        /// GetTempFileName creates an empty file at its name. Outfile appends TempFileExtension to
-        /// it, so ClearTempFiles matches the PDF.
+        /// Outfile is a random name in the temp folder ending in TempFileExtension, so ClearTempFiles
+        /// matches the PDF; nothing is created until Print writes it.
         /// </summary>
         public PdfGenerator()
         {
             // Text needs the font resolver in place before any XFont is made.
             LiberationFontResolver.Register();
             // Outfile is the /dev/null of pdfs for this application.
-            this.Outfile = Path.GetTempFileName() + TempFileExtension;
+            this.Outfile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + TempFileExtension);
 
             SourceDirectory = Path.Combine(
                 Path.Combine(
