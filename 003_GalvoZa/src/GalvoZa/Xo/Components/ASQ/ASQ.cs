@@ -35,7 +35,7 @@ namespace GalvoZa.Xo.Components.ASQ
             }
             //  Number must be a positive decimal, (After this check, limit two decimal places)
             string tryString = aString.Trim();
-            string separator = NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            string separator = ".";
             int indexOfSep = tryString.IndexOf(separator);
             int decimalDigits;
             if (indexOfSep == -1)
@@ -44,8 +44,8 @@ namespace GalvoZa.Xo.Components.ASQ
             }
             else
             {
-                // Counts the characters after the first culture separator, so "3.25" gives 2. Note
-                // that the parse below always uses "." as the separator.
+                // Counts the characters after the first ".", the separator the parse below uses, so
+                // "3.25" gives 2.
                 decimalDigits = tryString.Length - (indexOfSep + separator.Length);
             }
             if (decimalDigits > 2)
@@ -58,7 +58,7 @@ namespace GalvoZa.Xo.Components.ASQ
                 localeInfo.NumberDecimalDigits = 2;
                 localeInfo.NumberDecimalSeparator = ".";
 
-                if (decimal.TryParse(strString, NumberStyles.Any, localeInfo, out decimal aDecimal))
+                if (decimal.TryParse(strString, NumberStyles.AllowDecimalPoint, localeInfo, out decimal aDecimal))
                 { 
                 return aDecimal;
             }
@@ -101,9 +101,9 @@ namespace GalvoZa.Xo.Components.ASQ
                             var domain = domains[i];
                             var cutoffColumn = domain + " CUTOFF";
                             decimal parsedResult = ParseValidValue(row[domain].ToString());
-                            // Cutoffs go through decimal.Parse with the current culture, while
+                            // Cutoffs go through decimal.Parse with "." as the separator, while
                             // scores go through ParseValidValue.
-                            decimal result = decimal.Parse(row[cutoffColumn].ToString());
+                            decimal result = decimal.Parse(row[cutoffColumn].ToString(), CultureInfo.InvariantCulture);
                             // Negative, meaning blank or invalid, scores never count. A score of
                             // 25 against a cutoff of 30.5 is below; a score equal to the cutoff is
                             // not.

@@ -64,6 +64,8 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
                             WritePageBanner(ingfx, profile);
                             outPage.Rotate = 0; // after write the page is in portrait view again.
 
+                            // The page content is finished before the document is closed.
+                            ingfx.Dispose();
                             outDoc.Close();
 
                             return true;

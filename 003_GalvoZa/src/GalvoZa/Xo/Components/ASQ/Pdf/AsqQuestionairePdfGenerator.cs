@@ -170,8 +170,8 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
                     using (Stream coverSheetStream = OpenPdfStream("Page 1 Questionnaire.pdf"))
                     using (Stream questionairePageStream = OpenPdfStream(profile.Asq))
                     {
-                        PdfDocument coverSheetDoc = PdfReader.Open(coverSheetStream, PdfDocumentOpenMode.Import);
-                        PdfDocument questionairePageDoc = PdfReader.Open(questionairePageStream, PdfDocumentOpenMode.Import);
+                        using (PdfDocument coverSheetDoc = PdfReader.Open(coverSheetStream, PdfDocumentOpenMode.Import))
+                        using (PdfDocument questionairePageDoc = PdfReader.Open(questionairePageStream, PdfDocumentOpenMode.Import))
                         using (XGraphics gfx = XGraphics.FromPdfPage(outDoc.AddPage(coverSheetDoc.Pages[0])))
                         {
                             // The total is the template's page count because the cover sheet
