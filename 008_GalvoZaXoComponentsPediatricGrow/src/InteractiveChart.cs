@@ -354,7 +354,8 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 
       // The image is copied into a 32bpp bitmap so the result no longer depends on the stream,
       // which stays open until the copy is drawn, and so Graphics.FromImage can draw on it, which
-      // GDI+ refuses for indexed GIF formats. (Mono's PictureBox leaves a 24bpp image blank on its first paint.)
+      // GDI+ refuses for indexed GIF formats. (Mono's PictureBox leaves a 24bpp image blank on its
+      // first paint.)
       Bitmap bitmap = new Bitmap(anImage.Width, anImage.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
       Graphics g = Graphics.FromImage(bitmap);
       g.DrawImage(anImage, 0, 0);
