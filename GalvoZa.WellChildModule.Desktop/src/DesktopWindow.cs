@@ -36,7 +36,7 @@ namespace GalvoZa.WellChildModule.Desktop
         private MenuItem menuItem2;
         private MenuItem menuItem3;
         private readonly List<IDisposable> _disposableComponents = new List<IDisposable>();
-        private ArrayList _components = new ArrayList();
+        private ArrayList _wcmComponents = new ArrayList();
         private List<FrameworkComponent> _frameworkComponents = new List<FrameworkComponent>();
 
 		public DesktopWindow()
@@ -241,8 +241,8 @@ namespace GalvoZa.WellChildModule.Desktop
 		#region Properties
 		public ArrayList WcmComponents
 		{
-			get { return _components; }
-			set { _components = value; }
+			get { return _wcmComponents; }
+			set { _wcmComponents = value; }
 		}
 
 		internal List<FrameworkComponent> FrameworkComponents

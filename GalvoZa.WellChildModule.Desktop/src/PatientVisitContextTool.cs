@@ -118,7 +118,7 @@ namespace GalvoZa.WellChildModule.Desktop
 			this.patientCombo.SelectedIndexChanged += new System.EventHandler(this.patientCombo_SelectedIndexChanged);
 			this.patientCombo.DropDownClosed += new System.EventHandler(this.patientCombo_SelectedIndexChanged);	// Mono raises SelectedIndexChanged for a pick while the list is still dropped down
 			this.patientCombo.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.patientCombo_PreviewKeyDown);
-			this.patientCombo.TextUpdate += new System.EventHandler(this.chartText_TextChanged);
+			this.patientCombo.TextUpdate += new System.EventHandler(this.patientCombo_TextUpdate);
 			// 
 			// PatientVisitContextTool
 			// 
@@ -211,18 +211,18 @@ namespace GalvoZa.WellChildModule.Desktop
             patientCombo.Focus();
         }
 
-		private void chartText_TextChanged(object sender, EventArgs e)
+		private void patientCombo_TextUpdate(object sender, EventArgs e)
 		{
 			UpdateCues();
 		}
 
         private void UpdateCues()
         {
-            string strCtx = patientCombo.Text;
+            string searchText = patientCombo.Text;
             
             // Only empty text disables Find. Whitespace-only text still enables it and is searched
             // as an empty string after Trim.
-            bool hasText = (strCtx.Length > 0);
+            bool hasText = (searchText.Length > 0);
             findPatientButton.Enabled = hasText;
         }
 
@@ -248,8 +248,8 @@ namespace GalvoZa.WellChildModule.Desktop
                 Cursor = Cursors.WaitCursor;
                 findPatientButton.Enabled = false;
                 {
-                    string ppn = patientCombo.Text.Trim();
-                    List<Patient> pats = Framework.FindPatients(ppn.ToUpper(), 40);
+                    string searchText = patientCombo.Text.Trim();
+                    List<Patient> pats = Framework.FindPatients(searchText.ToUpper(), 40);
                     // Begun after the search, so a failed search leaves the list repainting.
                     patientCombo.BeginUpdate();
                     // Patient items show their PatientName. The combo is Sorted, so they appear in
