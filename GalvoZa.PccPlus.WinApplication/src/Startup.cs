@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using MainWindow = GalvoZa.WellChildModule.Desktop.DesktopWindow;
+using GalvoZa.WellChildModule.Desktop;
 
 namespace GalvoZa.PccPlus.WinApplication
 {
@@ -18,7 +18,7 @@ namespace GalvoZa.PccPlus.WinApplication
 		{
 
 			// Blocks until the main window closes, then the process exits.
-			Application.Run(new MainWindow());
+			Application.Run(new DesktopWindow());
 		}
 	}
 }
