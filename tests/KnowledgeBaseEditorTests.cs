@@ -124,7 +124,7 @@ namespace WellChild.Tests
 		[Fact]
 		public void TheActiveFilterMapsYesAndNoToTheCheckBoxAndBack()
 		{
-			IEditorDataFilter filter = new InfraCheckEditorDataFiler();
+			IEditorDataFilter filter = new InfraCheckEditorDataFilter();
 			Func<ConversionDirection, object, object> convert = (d, v) => filter.Convert((EditorDataFilterConvertArgs)Activator.CreateInstance(
 				typeof(EditorDataFilterConvertArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { d, v }, null));
 

@@ -56,7 +56,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
             aGrid.DisplayLayout.Bands[0].Columns["CODE"].Width = 75;
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Width = 75;
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.CheckBox;
-            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.DataFilter = new InfraCheckEditorDataFiler();
+            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.DataFilter = new InfraCheckEditorDataFilter();
             // Toggling any checkbox marks the main window dirty and refreshes its cues, so the
             // change can be saved.
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.ValueChanged += Editor_ValueChanged;

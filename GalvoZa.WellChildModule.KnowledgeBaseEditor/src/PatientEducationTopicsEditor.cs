@@ -49,7 +49,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 			aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.CheckBox;
             // The filter turns the check box into the YES/NO text ACTIVE stores, keeping the
             // server's format.
-            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.DataFilter = new InfraCheckEditorDataFiler();
+            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.DataFilter = new InfraCheckEditorDataFilter();
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.ValueChanged += new EventHandler(Editor_ValueChanged);
 		}
         /// <summary>

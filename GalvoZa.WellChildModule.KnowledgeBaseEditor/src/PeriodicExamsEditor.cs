@@ -48,7 +48,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 			aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Width = 75;
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.CheckBox;
             // The filter stores the check box as the YES/NO text the ACTIVE column holds.
-            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.DataFilter = new InfraCheckEditorDataFiler();
+            aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.DataFilter = new InfraCheckEditorDataFilter();
             aGrid.DisplayLayout.Bands[0].Columns["ACTIVE"].Editor.ValueChanged += new EventHandler(Editor_ValueChanged);
 		}
         /// <summary>

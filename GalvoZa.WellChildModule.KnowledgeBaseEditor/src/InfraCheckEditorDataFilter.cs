@@ -7,7 +7,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
     /// <summary>
     /// Converts between the YES/NO strings of an ACTIVE cell and the check box state.
     /// </summary>
-    public class InfraCheckEditorDataFiler : IEditorDataFilter
+    public class InfraCheckEditorDataFilter : IEditorDataFilter
     {
         #region IEditorDataFilter Members
 
