@@ -22,9 +22,9 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 
         public override DataTable RefreshData()
         {
-            DataTable val = base.RefreshData();
+            DataTable table = base.RefreshData();
 
-            if (val != null)
+            if (table != null)
             {
                 foreach (DataColumn c in Data.Columns)
                 {
@@ -35,7 +35,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
                 }
             }
 
-            return val;
+            return table;
         }
 
         public override void UpdateGrid(UltraGrid aGrid)

@@ -22,9 +22,9 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 
         public override DataTable RefreshData()
         {
-            DataTable val = base.RefreshData();
+            DataTable table = base.RefreshData();
 
-            if (val == null)
+            if (table == null)
             {
                 return null;
             }
@@ -36,7 +36,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
                 c.ReadOnly = !c.ColumnName.Equals("ACTIVE");
             }
 
-            return val;
+            return table;
         }
 
         public override void UpdateGrid(UltraGrid aGrid)
