@@ -23,7 +23,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 
         private DataTable _data;
 
-        private string _remoteSessionAdoString;
+        private string _bmxAdoString;
 
         private String _title;
         private bool _hasData;
@@ -130,8 +130,8 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 
         public string BmxAdoString
         {
-            get { return _remoteSessionAdoString; }
-            set { _remoteSessionAdoString = value; }
+            get { return _bmxAdoString; }
+            set { _bmxAdoString = value; }
         }
 
         public string RpcString
