@@ -374,7 +374,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
             }
             if (!loginProcess.WasLoginAttempted || !loginProcess.WasSuccessful)
             {
-                loginProcess.AttemptUserInputLogin( "PCC+ Knowledgebase Editor" , 3, !Framework.Settings.Get("lockedit", false), this);
+                loginProcess.AttemptUserInputLogin( "PCC+ Knowledgebase Editor" , 3, !Framework.Settengs.Get("lockedit", false), this);
             }
 
             if (!loginProcess.WasSuccessful)
@@ -412,10 +412,10 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 
             Editor activeEditor = null;
             
-            if (Framework.Settings.Get("AutoOpen", false))
+            if (Framework.Settengs.Get("AutoOpen", false))
             {
 	            foreach( Editor editor in Editors ) {
-		            if ( editor.Title.Equals( Framework.Settings.Get("AutoEditor", "")) ) {
+		            if ( editor.Title.Equals( Framework.Settengs.Get("AutoEditor", "")) ) {
 			            activeEditor = editor;
 		            }
 	            }
@@ -460,7 +460,7 @@ namespace GalvoZa.WellChildModule.KnowledgeBaseEditor
 		{
 			Editor activeEditor = new NoEditor();
 			foreach ( Editor e in Editors ) {
-				if ( e.Title.Equals( Framework.Settings.Get("LastEditor", "")) ) {
+				if ( e.Title.Equals( Framework.Settengs.Get("LastEditor", "")) ) {
 					activeEditor = e;
 				}
 			}

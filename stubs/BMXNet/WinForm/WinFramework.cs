@@ -61,7 +61,7 @@ namespace GalvoZa.BMXNet.WinForm
 		public PersistentSettings BootStrapSettings { get { return _settings; } }
 
 		/// <summary>The same store as BootStrapSettings.</summary>
-		public PersistentSettings Settings { get { return _settings; } }
+		public PersistentSettings Settengs { get { return _settings; } }
 
 		public User User { get { return _user; } }
 		public RemoteSession PrimaryRemoteSession { get { return _remoteSession; } }

@@ -31,7 +31,7 @@ namespace GalvoZa.BMXNet.WinForm.Configuration
 	}
 
 	/// <summary>
-	/// A settings store (WinFramework.BootStrapSettings and .Settings are this one object).
+	/// A settings store (WinFramework.BootStrapSettings and .Settengs are this one object).
 	/// Set writes through to its file, so values persist across runs.
 	/// </summary>
 	public class PersistentSettings
