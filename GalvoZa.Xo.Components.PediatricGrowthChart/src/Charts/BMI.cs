@@ -54,30 +54,30 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                 foreach (var visit in visitsInfo)
                 {
                     if (visit.Length == 0) continue;
-                    var w = RpmsString.TildePeices(visit);
+                    var pieces = RpmsString.TildePeices(visit);
 
                     // Pieces used: 0 is passed to AgeInDaysAsOfDate for the percentile, 1 is age
                     // in months and 6 is BMI, blank when the visit ends before it. A non-numeric or
                     // missing age throws into the catch below.
-                    var eventAge = double.Parse(w[1], CultureInfo.InvariantCulture);
+                    var eventAge = double.Parse(pieces[1], CultureInfo.InvariantCulture);
                     // Visits under 24 months stay in the list but are not plotted, because the X
                     // axis starts at 24.
                     var displayOnGraph = eventAge >= 24;
-                    var bmi = w.Length > 6 ? w[6] : "";
+                    var bmi = pieces.Length > 6 ? pieces[6] : "";
                     var age = MonthYearString(eventAge);
 
                     // A non-numeric BMI skips only this visit.
-                    if (double.TryParse(bmi, NumberStyles.Float, CultureInfo.InvariantCulture, out var doubleRes))
+                    if (double.TryParse(bmi, NumberStyles.Float, CultureInfo.InvariantCulture, out var bmiValue))
                         Points.Add(
-                            new ChartPoint(_bmiScale, eventAge, doubleRes)
+                            new ChartPoint(_bmiScale, eventAge, bmiValue)
                             {
                                 Age = age,
                                 Label = "BMI",
                                 LabelX = bmi + " kg/m^2",
                                 LabelY = age + " - BMI",
                                 DisplayOnGraph = displayOnGraph,
-                                Percentile = PercentileService.GetBmiText(ptInfo.Sex, ptInfo.AgeInDaysAsOfDate(w[0]),
-                                    doubleRes)
+                                Percentile = PercentileService.GetBmiText(ptInfo.Sex, ptInfo.AgeInDaysAsOfDate(pieces[0]),
+                                    bmiValue)
                             });
                 }
             }

@@ -67,53 +67,53 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
             {
                 foreach (var visit in visitsInfo)
                 {
-                    var w = RpmsString.TildePeices(visit);
+                    var pieces = RpmsString.TildePeices(visit);
 
                     // Visits with fewer than six pieces are skipped.
-                    if (w.Length < 6) continue;
+                    if (pieces.Length < 6) continue;
 
                     // Pieces used: 0 is the date for age in days, 1 is age in months and 2 is
-                    // weight in pounds. Piece 4 (foc) is the inch length used as the
-                    // weight-for-length X value, and piece 6 (force) is head circumference in
+                    // weight in pounds. Piece 4 (length) is the inch length used as the
+                    // weight-for-length X value, and piece 6 (foc) is head circumference in
                     // inches, blank when the visit ends before it.
-                    var age = ptInfo.AgeInDaysAsOfDate(w[0]);
-                    var m = float.Parse(w[1], CultureInfo.InvariantCulture);
-                    var lbs = w[2];
-                    var foc = w[4];
-                    var force = (w.Length > 6 ? w[6] : "").Trim();
-                    var ageStr = MonthYearString(m);
+                    var ageInDays = ptInfo.AgeInDaysAsOfDate(pieces[0]);
+                    var ageInMonths = float.Parse(pieces[1], CultureInfo.InvariantCulture);
+                    var lbs = pieces[2];
+                    var length = pieces[4];
+                    var foc = (pieces.Length > 6 ? pieces[6] : "").Trim();
+                    var ageStr = MonthYearString(ageInMonths);
 
-                    if (double.TryParse(force, NumberStyles.Float, CultureInfo.InvariantCulture, out var dFoc))
+                    if (double.TryParse(foc, NumberStyles.Float, CultureInfo.InvariantCulture, out var dFoc))
                     {
                         // Head circumference arrives in inches but is plotted and ranked in
                         // centimetres.
                         var cm = InchesToCms(dFoc);
 
-                        var chartPointFoc = new ChartPoint(_foc, m, cm)
+                        var chartPointFoc = new ChartPoint(_foc, ageInMonths, cm)
                         {
                             Age = ageStr,
                             Label = "FOC",
                             LabelX = CmLabel(cm) + ", " + InchLabel(dFoc),
                             LabelY = ageStr + " - FOC",
-                            Percentile = PercentileService.GetHeadCircText(ptInfo.Sex, age, cm)
+                            Percentile = PercentileService.GetHeadCircText(ptInfo.Sex, ageInDays, cm)
                         };
 
                         Points.Add(chartPointFoc);
                     }
 
                     // if requirements for weight-for-length are met, calculate and add in
-                    if (!double.TryParse(lbs, NumberStyles.Float, CultureInfo.InvariantCulture, out var dLbs) || !double.TryParse(foc, NumberStyles.Float, CultureInfo.InvariantCulture, out var dFoc2)) continue;
+                    if (!double.TryParse(lbs, NumberStyles.Float, CultureInfo.InvariantCulture, out var dLbs) || !double.TryParse(length, NumberStyles.Float, CultureInfo.InvariantCulture, out var dLength)) continue;
 
                     // The X value of this point is a length in cm, not an age; the weight is
                     // converted from pounds to kg.
-                    var xCm = InchesToCms(dFoc2);
+                    var xCm = InchesToCms(dLength);
                     var kg = LbsToKgs(dLbs);
 
                     var chartPointWfl = new ChartPoint(_wfl, xCm, kg)
                     {
                         Age = ageStr,
                         Label = "Weight-for-Length",
-                        LabelX = CmLabel(xCm) + ", " + InchLabel(dFoc2),
+                        LabelX = CmLabel(xCm) + ", " + InchLabel(dLength),
                         LabelY = KgLabel(kg) + ", " + LbsLabel(dLbs),
                         Percentile = PercentileService.GetWeightForLengthText(ptInfo.Sex, xCm, kg),
                         Shape = ChartPointShape.Triangle

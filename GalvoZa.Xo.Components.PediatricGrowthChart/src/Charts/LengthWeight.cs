@@ -151,28 +151,28 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
             {
                 foreach (var visit in visitsInfo)
                 {
-                    var w = RpmsString.TildePeices(visit);
+                    var pieces = RpmsString.TildePeices(visit);
 
                     // Visits with fewer than six pieces are skipped.
-                    if (w.Length < 6) continue;
+                    if (pieces.Length < 6) continue;
 
                     // Pieces used: 0 is the date for age in days, 1 is age in months, 2 is weight
                     // in pounds and 4 is length in inches.
-                    var age = ptInfo.AgeInDaysAsOfDate(w[0]);
+                    var ageInDays = ptInfo.AgeInDaysAsOfDate(pieces[0]);
                     // float.Parse throws on a non-numeric age, and the catch then empties the
                     // whole chart.
-                    var monthsLen = float.Parse(w[1], CultureInfo.InvariantCulture);
+                    var ageInMonths = float.Parse(pieces[1], CultureInfo.InvariantCulture);
                     // Uses the same 36-month test as the constructor, so X matches the chosen
                     // chart: 30 months stays 30 on the 0–36 chart, while 42 months becomes 3.5
                     // years on the 2–20 chart.
-                    var yearsLen = ptInfo.AgeInMonths < 36 ? monthsLen : monthsLen / 12;
-                    var weight = w[2];
-                    var length = w[4];
-                    var bmi = w.Length > 6 ? w[6] : "";
+                    var ageForScale = ptInfo.AgeInMonths < 36 ? ageInMonths : ageInMonths / 12;
+                    var weight = pieces[2];
+                    var length = pieces[4];
+                    var bmi = pieces.Length > 6 ? pieces[6] : "";
                     // Only the 2–20 chart hides points, and a visit at exactly 24 months is hidden
                     // too. Hidden points remain in the list.
-                    var isDisplayedDoubleValue = _hideFirstTwoYears ? monthsLen > 24 : true;
-                    var ageStr = MonthYearString(monthsLen);
+                    var displayOnGraph = _hideFirstTwoYears ? ageInMonths > 24 : true;
+                    var ageStr = MonthYearString(ageInMonths);
 
                     // A weight without a numeric length still gets its point; the length test
                     // below skips only the height point.
@@ -182,14 +182,14 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                         // cm.
                         var kg = LbsToKgs(dWeight);
 
-                        var chartPointWeight = new ChartPoint(_weightScale, yearsLen, kg)
+                        var chartPointWeight = new ChartPoint(_weightScale, ageForScale, kg)
                         {
                             Age = ageStr,
                             Label = "Weight",
                             LabelX = KgLabel(kg) + ", " + LbsLabel(dWeight),
-                            LabelY = MonthYearString(monthsLen) + " - Weight",
-                            Percentile = PercentileService.GetWeightText(ptInfo.Sex, age, kg),
-                            DisplayOnGraph = isDisplayedDoubleValue,
+                            LabelY = MonthYearString(ageInMonths) + " - Weight",
+                            Percentile = PercentileService.GetWeightText(ptInfo.Sex, ageInDays, kg),
+                            DisplayOnGraph = displayOnGraph,
                             Shape = ChartPointShape.Triangle
                         };
 
@@ -200,14 +200,14 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
 
                     var cm = InchesToCms(dLength);
 
-                    var chartPointHeight = new ChartPoint(_lengthScale, yearsLen, cm)
+                    var chartPointHeight = new ChartPoint(_lengthScale, ageForScale, cm)
                     {
                         Age = ageStr,
                         Label = "Height",
                         LabelX = CmLabel(cm) + ", " + InchLabel(dLength),
-                        LabelY = MonthYearString(monthsLen) + " - Height",
-                        Percentile = PercentileService.GetLengthText(ptInfo.Sex, age, cm),
-                        DisplayOnGraph = isDisplayedDoubleValue
+                        LabelY = MonthYearString(ageInMonths) + " - Height",
+                        Percentile = PercentileService.GetLengthText(ptInfo.Sex, ageInDays, cm),
+                        DisplayOnGraph = displayOnGraph
                     };
 
                     Points.Add(chartPointHeight);
