@@ -14,14 +14,14 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
     {
         private readonly byte[] _buffer = new byte[1024];
         /// <summary>
-        /// _c holds the last byte read and carries over between calls. ReadHeader must run first on
-        /// the same stream, and one reader serves one stream at a time.
+        /// _lastByte holds the last byte read and carries over between calls. ReadHeader must run
+        /// first on the same stream, and one reader serves one stream at a time.
         /// </summary>
-        private int _c;
+        private int _lastByte;
         /// <summary>
         /// Length of the last cell read; zero means the cell was empty.
         /// </summary>
-        private int _i;
+        private int _cellLength;
 
         private const int CR = 0x0D;
         private const int COMMA = 0x2C;
@@ -32,7 +32,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         {
             ColumnHandler[] handlers = headerDefinitions.Headers.Select(x => x.Handler).ToArray();
             // Ends only when a cell read reaches end of stream.
-            while (_c != EOF)
+            while (_lastByte != EOF)
             {
                 var record = new T();
                 var wroteValue = false;
@@ -48,7 +48,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
                     {
                         string value = _readCell(s);
                         // An empty cell leaves the record's field at its default.
-                        if (_i != 0)
+                        if (_cellLength != 0)
                         {
                             wroteValue = true;
                             handler(record, value);
@@ -65,35 +65,35 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
 
         private string _readCell(Stream s)
         {
-            _i = 0;
-            while ((_c = s.ReadByte()) != COMMA && _c != CR && _c != EOF)
+            _cellLength = 0;
+            while ((_lastByte = s.ReadByte()) != COMMA && _lastByte != CR && _lastByte != EOF)
             {
-                _buffer[_i++] = (byte)_c;
+                _buffer[_cellLength++] = (byte)_lastByte;
             }
-            if (_c == CR)
+            if (_lastByte == CR)
                 s.ReadByte();
-            return Encoding.ASCII.GetString(_buffer, 0, _i);
+            return Encoding.ASCII.GetString(_buffer, 0, _cellLength);
         }
 
         private string _readLine(Stream s)
         {
             var i = 0;
-            while ((_c = s.ReadByte()) != CR && _c != EOF)
-                _buffer[i++] = (byte)_c;
-            // Unlike _readCell, this leaves the byte after CR in _c. _c is therefore EOF on entry
-            // to ReadLines only when the file ends right after the header.
-            if (_c == CR)
-                _c = s.ReadByte();
+            while ((_lastByte = s.ReadByte()) != CR && _lastByte != EOF)
+                _buffer[i++] = (byte)_lastByte;
+            // Unlike _readCell, this leaves the byte after CR in _lastByte. _lastByte is therefore EOF
+            // on entry to ReadLines only when the file ends right after the header.
+            if (_lastByte == CR)
+                _lastByte = s.ReadByte();
             return Encoding.ASCII.GetString(_buffer, 0, i);
         }
 
         private void _skipCell(Stream s)
         {
-            while ((_c = s.ReadByte()) != COMMA && _c != CR && _c != EOF)
+            while ((_lastByte = s.ReadByte()) != COMMA && _lastByte != CR && _lastByte != EOF)
             {
                 /* skip */
             }
-            if (_c == CR)
+            if (_lastByte == CR)
                 s.ReadByte();
         }
 
