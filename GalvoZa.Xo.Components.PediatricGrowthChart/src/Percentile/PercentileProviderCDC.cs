@@ -28,7 +28,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         /// One day expressed in half months. An age closer than this to a table key uses that row
         /// as is.
         /// </summary>
-        private const double HALF_MONTHS_PER_DAY = 1.0 / 15.21875;
+        private const double HALF_MONTHS_PER_DAY = 1.0 / DAYS_PER_HALF_MONTH;
         private const int DAYS_PER_TWO_YEARS = (365 * 2) + 0;
         /// <summary>
         /// Three years counted as 1096 days, one leap day included. Two years above is 730.
@@ -200,9 +200,9 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         private void _handleLambda(StatRecord r, string value) => r.Lambda = double.Parse(value, CultureInfo.InvariantCulture);
         private void _handleMu(StatRecord r, string value) => r.Mu = double.Parse(value, CultureInfo.InvariantCulture);
         /// <summary>
-        /// A Sex cell of "1" becomes enum value 1, and any other text becomes 2.
+        /// A Sex cell of "1" becomes Male, and any other text becomes Female.
         /// </summary>
-        private void _handleSex(StatRecord r, string value) => r.Sex = (Sex)(value == "1" ? 1 : 2);
+        private void _handleSex(StatRecord r, string value) => r.Sex = value == "1" ? Sex.Male : Sex.Female;
         private void _handleSigma(StatRecord r, string value) => r.Sigma = double.Parse(value, CultureInfo.InvariantCulture);
 
         /// <summary>
