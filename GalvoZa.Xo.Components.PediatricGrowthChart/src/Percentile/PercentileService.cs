@@ -357,10 +357,8 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         private static double _getBmiValue(Sex sex, int ageInDays, double bmi)
         {
             // CDC only for BMI, based only on age in days (no 2-year minimum)
-            double percentile = _providerCDC.GetPercentileBmi(sex, ageInDays, bmi);
-
             // Rounding occurs in formatter
-            return percentile;
+            return _providerCDC.GetPercentileBmi(sex, ageInDays, bmi);
         }
 
         private static double _getHeadCircValue(Sex sex, int ageInDays, double circumferenceCm)
@@ -368,19 +366,15 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
             // Day 729 goes to WHO and day 730 to CDC. The WHO table accepts ages up to 734, so its
             // last five days are never used here.
             IPercentileProvider provider = ageInDays < DAYS_PER_TWO_YEARS ? _providerWHO : _providerCDC;
-            double percentile = provider.GetPercentileHeadCirc(sex, ageInDays, circumferenceCm);
-
             // Rounding occurs in formatter
-            return percentile;
+            return provider.GetPercentileHeadCirc(sex, ageInDays, circumferenceCm);
         }
 
         private static double _getLengthValue(Sex sex, int ageInDays, double lengthCm)
         {
             IPercentileProvider provider = ageInDays < DAYS_PER_TWO_YEARS ? _providerWHO : _providerCDC;
-            double percentile = provider.GetPercentileLength(sex, ageInDays, lengthCm);
-
             // Rounding occurs in formatter
-            return percentile;
+            return provider.GetPercentileLength(sex, ageInDays, lengthCm);
         }
 
         /// <summary>
@@ -423,8 +417,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
             IPercentileProvider provider = ageInDays < DAYS_PER_TWO_YEARS ? _providerWHO : _providerCDC;
 
             // Rounding occurs in formatter
-            double percentile = provider.GetPercentileWeight(sex, ageInDays, weightKg);
-            return percentile;
+            return provider.GetPercentileWeight(sex, ageInDays, weightKg);
         }
 
         /// <summary>
