@@ -343,12 +343,12 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
       this.BackgroundImage = this.LoadGifImage(this.BackgroundImageFileName);
     }
 
-    protected Image LoadGifImage(string aString)
+    protected Image LoadGifImage(string aFileName)
     {
       // The image must be embedded as a resource under this namespace prefix, in the same assembly
       // as the concrete chart type.
       Stream imageStream = Assembly.GetAssembly(this.GetType())
-                  .GetManifestResourceStream("GalvoZa.Xo.Components.PediatricGrowthChart.Images." + aString);
+                  .GetManifestResourceStream("GalvoZa.Xo.Components.PediatricGrowthChart.Images." + aFileName);
 
       Image anImage = Image.FromStream(imageStream);
 
