@@ -45,29 +45,29 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					float visitAge = float.Parse(peices[1], CultureInfo.InvariantCulture);
 					string visitWeightInLB = peices[2];
 					string visitHeightInInches = peices[4];
-					string visitHeadCircumferenceInCM = peices.Length > 6 ? peices[6] : "";
+					string visitHeadCircumferenceInInches = peices.Length > 6 ? peices[6] : "";
 
 					// Months map linearly to pixels; for example, 24 months gives 7 + 24 * 18.1 /
 					// 12 = 43.2.
-					float canvasWidth = 7 + visitAge * 18.1f / 12f;
+					float canvasX = 7 + visitAge * 18.1f / 12f;
 
 					{
-						double visitWeightInCM;
+						double visitWeightInKG;
 						double visitWeightInLBValue = 0;
 						// An empty or unparsable weight skips only the weight point; the height
 						// point of the same visit is still added.
 						if (double.TryParse(visitWeightInLB, NumberStyles.Float, CultureInfo.InvariantCulture, out visitWeightInLBValue))
 						{
-							visitWeightInCM = this.LbsToKgs(visitWeightInLBValue);
+							visitWeightInKG = this.LbsToKgs(visitWeightInLBValue);
 
 							// Larger kilograms sit higher on the image; for example, 20 kg gives
 							// 554 - 68.6 = 485.4.
-							double canvasHeight = 554 - visitWeightInCM * 3.43f;
+							double canvasY = 554 - visitWeightInKG * 3.43f;
 
 							ChartPoint aPoint = new ChartPoint();
-							aPoint.Coordinate = new PointF(canvasWidth, (float) canvasHeight);
+							aPoint.Coordinate = new PointF(canvasX, (float) canvasY);
 							aPoint.Label = "Weight";
-							aPoint.RawX = KgLabel(visitWeightInCM) + ", " + LbsLabel(visitWeightInLBValue);
+							aPoint.RawX = KgLabel(visitWeightInKG) + ", " + LbsLabel(visitWeightInLBValue);
 							aPoint.RawY = MonthYearString(visitAge);
 							// Visits at 22 months or younger stay in Points, so HitTest can still
 							// select them, but Paint draws no circle for them unless one is the
@@ -85,10 +85,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 							visitHeightInCM = this.InchesToCms(visitHeightInInchesValue);
 
 							// For example, 100 cm gives 674 - 341 = 333.
-							double canvasHeight = 674 - visitHeightInCM * 3.41f;
+							double canvasY = 674 - visitHeightInCM * 3.41f;
 
 							ChartPoint aPoint = new ChartPoint();
-							aPoint.Coordinate = new PointF(canvasWidth, (float) canvasHeight);
+							aPoint.Coordinate = new PointF(canvasX, (float) canvasY);
 							aPoint.Label = "Height";
 							aPoint.RawX = CmLabel(visitHeightInCM) + ", " +
 								InchLabel(visitHeightInInchesValue);
@@ -152,16 +152,16 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					string visitBMI = peices.Length > 6 ? peices[6] : "";
 
 					// For example, 60 months gives -4.8 + 60 * 15.73 / 12 = 73.85.
-					float canvasWidth = -4.8f + visitAge * 15.73f / 12f;
+					float canvasX = -4.8f + visitAge * 15.73f / 12f;
 
 					float bmi = 0;
 					if (float.TryParse(visitBMI, NumberStyles.Float, CultureInfo.InvariantCulture, out bmi))
 					{
 						// For example, a BMI of 16 gives 538 - 232.64 = 305.36.
-						float canvasHeight = 538f - bmi * 14.54f;
+						float canvasY = 538f - bmi * 14.54f;
 
 						ChartPoint aPoint = new ChartPoint();
-						aPoint.Coordinate = new PointF(canvasWidth, canvasHeight);
+						aPoint.Coordinate = new PointF(canvasX, canvasY);
 						aPoint.Label = "BMI";
 						// The caption shows the BMI text exactly as received, not reformatted.
 						aPoint.RawX = visitBMI + " kg/m^2";
@@ -211,28 +211,28 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					if (peices.Length < 6)
 						continue;
 					float visitAge = float.Parse(peices[1], CultureInfo.InvariantCulture);
-					string visitHeadCircumferenceInCM = (peices.Length > 6 ? peices[6] : "").Trim();
+					string visitHeadCircumferenceInInches = (peices.Length > 6 ? peices[6] : "").Trim();
 
 					double headCircumferenceInCM;
-					double headCircumferenceInByValueHolder = 0;
+					double headCircumferenceInInchesValue = 0;
 					double headCircumferenceInCMValueHolder = 0;
 					// The field is parsed as inches: y comes from the InchesToCms result, and the
 					// caption labels the raw value with InchLabel.
-					if (double.TryParse(visitHeadCircumferenceInCM, NumberStyles.Float, CultureInfo.InvariantCulture, out headCircumferenceInByValueHolder))
+					if (double.TryParse(visitHeadCircumferenceInInches, NumberStyles.Float, CultureInfo.InvariantCulture, out headCircumferenceInInchesValue))
 					{
-						headCircumferenceInCMValueHolder = this.InchesToCms(headCircumferenceInByValueHolder);
+						headCircumferenceInCMValueHolder = this.InchesToCms(headCircumferenceInInchesValue);
 						// For example, 12 months gives 41 + 93 = 134.
-						double canvasWidth = 41 + visitAge * 7.75f;
+						double canvasX = 41 + visitAge * 7.75f;
 
 						headCircumferenceInCM = headCircumferenceInCMValueHolder;
 						// For example, 45 cm gives 825 - 665.55 = 159.45.
-						double canvasHeight = 825 - headCircumferenceInCM * 14.79f;
+						double canvasY = 825 - headCircumferenceInCM * 14.79f;
 
 						ChartPoint aPoint = new ChartPoint();
-						aPoint.Coordinate = new PointF((float) canvasWidth, (float) canvasHeight);
+						aPoint.Coordinate = new PointF((float) canvasX, (float) canvasY);
 						aPoint.Label = "FOC";
 						aPoint.RawX = CmLabel(headCircumferenceInCM) + ", " +
-							InchLabel(headCircumferenceInByValueHolder);
+							InchLabel(headCircumferenceInInchesValue);
 						aPoint.RawY = MonthYearString(visitAge);
 						this.Points.Add(aPoint);
 					}
@@ -281,25 +281,25 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 					float visitAge = float.Parse(peices[1], CultureInfo.InvariantCulture);
 					string visitWeightInLB = peices[2];
 					string visitHeightInInches = peices[4];
-					string visitHeadCircumferenceInCM = peices.Length > 6 ? peices[6] : "";
+					string visitHeadCircumferenceInInches = peices.Length > 6 ? peices[6] : "";
 
 					// For example, 12 months gives 44 + 107.4 = 151.4.
-					float canvasWidth = 44 + visitAge * 8.95f;
+					float canvasX = 44 + visitAge * 8.95f;
 
 					{
-						double visitWeightInCM;
+						double visitWeightInKG;
 						double visitWeightInLBValue = 0;
 						if (double.TryParse(visitWeightInLB, NumberStyles.Float, CultureInfo.InvariantCulture, out visitWeightInLBValue))
 						{
-							visitWeightInCM = this.LbsToKgs(visitWeightInLBValue);
+							visitWeightInKG = this.LbsToKgs(visitWeightInLBValue);
 
 							// For example, 10 kg gives 569 - 253.725 = 315.275.
-							double canvasHeight = 569 - visitWeightInCM * (25.3725f);
+							double canvasY = 569 - visitWeightInKG * (25.3725f);
 
 							ChartPoint aPoint = new ChartPoint();
-							aPoint.Coordinate = new PointF(canvasWidth, (float) canvasHeight);
+							aPoint.Coordinate = new PointF(canvasX, (float) canvasY);
 							aPoint.Label = "Weight";
-							aPoint.RawX = KgLabel(visitWeightInCM) + ", " + LbsLabel(visitWeightInLBValue);
+							aPoint.RawX = KgLabel(visitWeightInKG) + ", " + LbsLabel(visitWeightInLBValue);
 							aPoint.RawY = MonthYearString(visitAge);
 							this.Points.Add(aPoint);
 						}
@@ -313,10 +313,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart
 							visitHeightInCM = this.InchesToCms(visitHeightInInchesValue);
 
 							// For example, 75 cm gives 544 - 379.5 = 164.5.
-							double canvasHeight = 544 - visitHeightInCM * (5.06f);
+							double canvasY = 544 - visitHeightInCM * (5.06f);
 
 							ChartPoint aPoint = new ChartPoint();
-							aPoint.Coordinate = new PointF(canvasWidth, (float) canvasHeight);
+							aPoint.Coordinate = new PointF(canvasX, (float) canvasY);
 							aPoint.Label = "Height";
 							aPoint.RawX = CmLabel(visitHeightInCM) + ", " + InchLabel(visitHeightInInchesValue);
 							aPoint.RawY = MonthYearString(visitAge);
