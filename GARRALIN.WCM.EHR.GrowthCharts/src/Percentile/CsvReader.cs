@@ -105,8 +105,8 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         /// <summary>
         /// Last byte read. ReadLines stops once it becomes EOF.
         /// </summary>
-        private int _c;
-        private int _i;
+        private int _lastByte;
+        private int _cellLength;
 
         #endregion
 
@@ -125,7 +125,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
         public IEnumerable<T> ReadLines(Stream s, CsvHeaders headerDefinitions)
         {
             var handlers = headerDefinitions.Headers.Select(x => x.Handler).ToArray();
-            while (_c != EOF)
+            while (_lastByte != EOF)
             {
                 var rec = new T();
                 bool isValid = false;
@@ -136,10 +136,10 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
                     else
                     {
                         string cell = _readCell(s);
-                        // _i is the length of the cell just read. Empty cells never reach a
-                        // handler, and a row whose handled cells are all empty is dropped, which
+                        // _cellLength is the length of the cell just read. Empty cells never reach
+                        // a handler, and a row whose handled cells are all empty is dropped, which
                         // removes the blank record read at a trailing CR LF.
-                        if (_i != 0)
+                        if (_cellLength != 0)
                         {
                             isValid = true;
                             h(rec, cell);
@@ -157,30 +157,30 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Percentile
 
         private string _readCell(Stream s)
         {
-            _i = 0;
-            while ((_c = s.ReadByte()) != COMMA && _c != CR && _c != EOF)
-                _buffer[_i++] = (byte)_c;
-            // Consumes the LF of CR LF. _c stays CR, so the outer loop does not end here.
-            if (_c == CR)
+            _cellLength = 0;
+            while ((_lastByte = s.ReadByte()) != COMMA && _lastByte != CR && _lastByte != EOF)
+                _buffer[_cellLength++] = (byte)_lastByte;
+            // Consumes the LF of CR LF. _lastByte stays CR, so the outer loop does not end here.
+            if (_lastByte == CR)
                 s.ReadByte();
-            return Encoding.ASCII.GetString(_buffer, 0, _i);
+            return Encoding.ASCII.GetString(_buffer, 0, _cellLength);
         }
 
         private string _readLine(Stream s)
         {
             int i = 0;
-            while ((_c = s.ReadByte()) != CR && _c != EOF)
-                _buffer[i++] = (byte)_c;
-            if (_c == CR)
-                _c = s.ReadByte();
+            while ((_lastByte = s.ReadByte()) != CR && _lastByte != EOF)
+                _buffer[i++] = (byte)_lastByte;
+            if (_lastByte == CR)
+                _lastByte = s.ReadByte();
             return Encoding.ASCII.GetString(_buffer, 0, i);
         }
 
         private void _skipCell(Stream s)
         {
-            while ((_c = s.ReadByte()) != COMMA && _c != CR && _c != EOF)
+            while ((_lastByte = s.ReadByte()) != COMMA && _lastByte != CR && _lastByte != EOF)
             { }
-            if (_c == CR)
+            if (_lastByte == CR)
                 s.ReadByte();
         }
 
