@@ -61,20 +61,20 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     // months (the X value) and piece 6 is BMI, blank when the record ends before
                     // it. Any parse or index error drops every point via the catch.
                     var split = RpmsString.TildePeices(visitInfo);
-                    var visitEpoc = double.Parse(split[1], CultureInfo.InvariantCulture);
+                    var ageInMonths = double.Parse(split[1], CultureInfo.InvariantCulture);
                     var bmiStr = split.Length > 6 ? split[6] : "";
 
-                    var label = MonthYearString(visitEpoc);
+                    var label = MonthYearString(ageInMonths);
 
                     // Non-numeric BMI text skips only this visit. Visits before 24 months stay in
                     // Points but are not drawn, because the background starts at age 2.
-                    if (double.TryParse(bmiStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var bmi)) Points.Add(new ChartPoint(_bmiScale, visitEpoc, bmi)
+                    if (double.TryParse(bmiStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var bmi)) Points.Add(new ChartPoint(_bmiScale, ageInMonths, bmi)
                     {
                         Age = label,
                         Label = "BMI",
                         LabelX = bmiStr + " kg/m^2",
                         LabelY = label + " - BMI",
-                        DisplayOnGraph = visitEpoc >= 24.0,
+                        DisplayOnGraph = ageInMonths >= 24.0,
                         Percentile = PercentileService.GetBmiText(ptInfo.Sex, ptInfo.AgeInDaysAsOfDate(split[0]), bmi)
                     });
                 }

@@ -149,7 +149,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                     var circStr = split.Length > 6 ? split[6] : "";
                     // True on the younger charts. On the 2–20 chart it is true only after 24
                     // months, since that background starts at age 2.
-                    var graphPoints = _hideFirstTwoYears ? ageInMonths > 24 : true;
+                    var displayOnGraph = _hideFirstTwoYears ? ageInMonths > 24 : true;
                     var label = MonthYearString(ageInMonths);
 
                     // Weight is stored in pounds and converted to kg for plotting and percentile.
@@ -164,7 +164,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                             LabelX = KgLabel(kgs) + ", " + LbsLabel(lbs),
                             LabelY = MonthYearString(ageInMonths) + " - Weight",
                             Percentile = PercentileService.GetWeightText(ptInfo.Sex, ageInDays, kgs),
-                            DisplayOnGraph = graphPoints,
+                            DisplayOnGraph = displayOnGraph,
                             Shape = ChartPointShape.Triangle
                         });
                     }
@@ -180,7 +180,7 @@ namespace GalvoZa.Xo.Components.PediatricGrowthChart.Charts
                             LabelX = CmLabel(cms) + ", " + InchLabel(height),
                             LabelY = MonthYearString(ageInMonths) + " - Height",
                             Percentile = PercentileService.GetLengthText(ptInfo.Sex, ageInDays, cms),
-                            DisplayOnGraph = graphPoints
+                            DisplayOnGraph = displayOnGraph
                         });
                     }
                 }
