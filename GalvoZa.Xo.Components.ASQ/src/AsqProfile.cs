@@ -128,10 +128,10 @@ namespace GalvoZa.Xo.Components.ASQ
                         for (int i = 0; i < labels.Length; i++)
                         {
                             string label = labels[i];
-                            string cuttOffLabel = label + " CUTOFF";
+                            string cutOffLabel = label + " CUTOFF";
 
                             decimal currentValue = ParseValidValue(firstRow[label].ToString());
-                            decimal cutOffValue = decimal.Parse(firstRow[cuttOffLabel].ToString(), CultureInfo.InvariantCulture);
+                            decimal cutOffValue = decimal.Parse(firstRow[cutOffLabel].ToString(), CultureInfo.InvariantCulture);
 
                             // The >= 0 test drops the -1 (blank) and -2 (unparseable) codes from
                             // ParseValidValue, so only real scores can trip a cutoff. The first
@@ -231,16 +231,16 @@ namespace GalvoZa.Xo.Components.ASQ
             // TxString must have at least four '~' fields, otherwise indexing throws. Field 3 is
             // the indicator: "1002" and "1003" take the IEN from field 2, "1004" from field 1, and
             // anything else clears it.
-            string[] tArray = TxString.Split('~');
-            TxRecordIndicator = tArray[3].Trim().ToString();
+            string[] fields = TxString.Split('~');
+            TxRecordIndicator = fields[3].Trim().ToString();
             switch (TxRecordIndicator)
             {
                 case "1002":
                 case "1003":
-                    ActiveRowIEN = tArray[2];
+                    ActiveRowIEN = fields[2];
                     break;
                 case "1004":
-                    ActiveRowIEN = tArray[1];
+                    ActiveRowIEN = fields[1];
                     break;
                 default:
                     ActiveRowIEN = "";
@@ -261,10 +261,10 @@ namespace GalvoZa.Xo.Components.ASQ
                     return false;
                 }
 
-                string[] tArray = TxString.Split('~');
+                string[] fields = TxString.Split('~');
                 // Reading this property also overwrites TxRecordIndicator, the same side effect as
                 // UpdateActiveRowIEN, but ActiveRowIEN is left alone.
-                TxRecordIndicator = tArray[3].Trim().ToString();
+                TxRecordIndicator = fields[3].Trim().ToString();
                 switch (TxRecordIndicator)
                 {
                     case "1002":
@@ -415,27 +415,27 @@ namespace GalvoZa.Xo.Components.ASQ
                     // The reply is '|'-delimited and needs at least 17 fields. Field 2 is not
                     // read. A shorter reply throws partway, leaving the fields assigned so far
                     // updated and IsValid false.
-                    string[] tArray = result.Split('|');
-                    _patientName = tArray[0].Trim();
-                    _dob = tArray[1].Trim();
-                    _chart = tArray[3].Trim();
-                    _mom = tArray[4].Trim();
-                    _rel = tArray[5].Trim();
-                    _phone = tArray[6].Trim();
-                    _street = tArray[7].Trim();
-                    _city = tArray[8].Trim();
-                    _state = tArray[9].Trim();
-                    _zip = tArray[10].Trim();
-                    _asq = tArray[11].Trim();
-                    _month = tArray[12].Trim();
-                    _page = tArray[13].Trim();
-                    _next = tArray[14].Trim();
+                    string[] fields = result.Split('|');
+                    _patientName = fields[0].Trim();
+                    _dob = fields[1].Trim();
+                    _chart = fields[3].Trim();
+                    _mom = fields[4].Trim();
+                    _rel = fields[5].Trim();
+                    _phone = fields[6].Trim();
+                    _street = fields[7].Trim();
+                    _city = fields[8].Trim();
+                    _state = fields[9].Trim();
+                    _zip = fields[10].Trim();
+                    _asq = fields[11].Trim();
+                    _month = fields[12].Trim();
+                    _page = fields[13].Trim();
+                    _next = fields[14].Trim();
                     int gestAgeInWeeks = 40;
                     // Unparseable weeks fall back to 40 while gestage keeps the raw text, so ""
                     // gives PatientsGenstationalAge 40 and an empty gestage on the printed form.
-                    PatientsGenstationalAge = int.TryParse(tArray[15].Trim(), out gestAgeInWeeks) ? gestAgeInWeeks : 40;
-                    _gestage = tArray[15].Trim();
-                    _sex = tArray[16].Trim();
+                    PatientsGenstationalAge = int.TryParse(fields[15].Trim(), out gestAgeInWeeks) ? gestAgeInWeeks : 40;
+                    _gestage = fields[15].Trim();
+                    _sex = fields[16].Trim();
                     IsValid = true;
                 }
                 else
@@ -538,12 +538,12 @@ namespace GalvoZa.Xo.Components.ASQ
                 {
                     // Each read makes a server call. The reply is split on '\', so more than one
                     // element means it contained at least one separator.
-                    string[] HistoryTable = RemoteSession.TransmitRPC(
+                    string[] visits = RemoteSession.TransmitRPC(
                         "VEN ASQ GET VISITS",
                         Context.Patient.Ien,
                         "VEN RPC").Split('\\');
 
-                    if (HistoryTable.Length > 1)
+                    if (visits.Length > 1)
                     {
                         return true;
                     }
