@@ -49,13 +49,13 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
         /// <summary>
         /// DesktopMode selects which rule set UpdateCues uses for the enter-scores button.
         /// </summary>
-        public AsqComponent(bool DesktopMode)
+        public AsqComponent(bool desktopMode)
         {
             this.InitializeComponent();
 
             this.headerLabel.Text = "Ages && Stages Questionnaire (ASQ)";
 
-            if (DesktopMode)
+            if (desktopMode)
             {
                 this.DesktopMode = true;
             }
@@ -407,7 +407,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
 
                 if ((this.Asq != null) && (this.Asq.AreResultsAvailable) )
                 {
-                    foreach (DataRow rRow in this.Asq.ResultTable.Rows)
+                    foreach (DataRow resultRow in this.Asq.ResultTable.Rows)
                     {
                         DataRow row = GridTable.NewRow();
 
@@ -425,7 +425,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
                         {
                             case ("1003"): 
                                 {
-                                    if (rRow["BMXIEN"].ToString() == this.Asq.ActiveRowIEN)
+                                    if (resultRow["BMXIEN"].ToString() == this.Asq.ActiveRowIEN)
                                     {
                                         continue;
                                     }
@@ -434,7 +434,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
                                         // Values are copied as strings, and "ASQ TEST DATE" is a
                                         // DateTime column, so the DataTable converts the text. A
                                         // date that cannot convert throws into the catch below.
-                                        row[field] = rRow[field].ToString();
+                                        row[field] = resultRow[field].ToString();
                                     }
                                     break;
                                 }
@@ -443,7 +443,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
                                 {
                                     foreach (string field in fields)
                                     {
-                                        row[field] = rRow[field].ToString();
+                                        row[field] = resultRow[field].ToString();
                                     }
                                     break;
                                 }
@@ -485,47 +485,47 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
         {
             foreach (UltraGridRow gridRow in this.grid.Rows)
             {
-                foreach (string seg in new string[]{"FINE MOTOR", "GROSS MOTOR", "PROBLEM SOLVING", "SOCIAL", "COMMUNICATION"})
+                foreach (string domain in new string[]{"FINE MOTOR", "GROSS MOTOR", "PROBLEM SOLVING", "SOCIAL", "COMMUNICATION"})
                 {
-                    string cutseg = seg + " CUTOFF";
+                    string cutoffKey = domain + " CUTOFF";
 
                     // This goes through Asq, so Asq must be non-null whenever the grid has rows.
-                    Decimal val = this.ParseValidValue(gridRow.Cells[seg].Text);
-                    Decimal ctf = this.ParseCutoffValue(gridRow.Cells[cutseg].Text);
+                    Decimal score = this.ParseValidValue(gridRow.Cells[domain].Text);
+                    Decimal cutoff = this.ParseCutoffValue(gridRow.Cells[cutoffKey].Text);
 
                     // At or below the cutoff is flagged, ties included. A score of 30 with cutoff
                     // "(30.5)" or "(30)" turns purple, and 31 does not. Values below zero from
                     // ParseValidValue are never flagged.
-                    if ((val >= 0) && (val <= ctf))
+                    if ((score >= 0) && (score <= cutoff))
                     {
-                        gridRow.Cells[cutseg].Appearance.ForeColor = Color.White;
-                        gridRow.Cells[cutseg].Appearance.BackColor2 = Color.Purple;
+                        gridRow.Cells[cutoffKey].Appearance.ForeColor = Color.White;
+                        gridRow.Cells[cutoffKey].Appearance.BackColor2 = Color.Purple;
                         // Both gradient colors are purple, so the cell shows solid purple. The
                         // else branch resets the gradient to None so a cell that no longer
                         // qualifies on a later pass goes back to plain gray.
-                        gridRow.Cells[cutseg].Appearance.BackGradientStyle = Infragistics.Win.GradientStyle.Horizontal;
-                        gridRow.Cells[cutseg].Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.False;
-                        gridRow.Cells[cutseg].Appearance.BackColor = System.Drawing.Color.Purple;
-                        gridRow.Cells[cutseg].Appearance.ForeColor = Color.White;
-                        gridRow.Cells[cutseg].Appearance.ForeColorDisabled = Color.White;
+                        gridRow.Cells[cutoffKey].Appearance.BackGradientStyle = Infragistics.Win.GradientStyle.Horizontal;
+                        gridRow.Cells[cutoffKey].Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.False;
+                        gridRow.Cells[cutoffKey].Appearance.BackColor = System.Drawing.Color.Purple;
+                        gridRow.Cells[cutoffKey].Appearance.ForeColor = Color.White;
+                        gridRow.Cells[cutoffKey].Appearance.ForeColorDisabled = Color.White;
                     }
                     else
                     {
-                        gridRow.Cells[cutseg].Appearance.ForeColor = Color.Black;
-                        gridRow.Cells[cutseg].Appearance.ForeColorDisabled = Color.Black;
-                        gridRow.Cells[cutseg].Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.False;
-                        gridRow.Cells[cutseg].Appearance.BackColor = Color.LightGray;
-                        gridRow.Cells[cutseg].Appearance.BackGradientStyle = Infragistics.Win.GradientStyle.None;
+                        gridRow.Cells[cutoffKey].Appearance.ForeColor = Color.Black;
+                        gridRow.Cells[cutoffKey].Appearance.ForeColorDisabled = Color.Black;
+                        gridRow.Cells[cutoffKey].Appearance.FontData.Bold = Infragistics.Win.DefaultableBoolean.False;
+                        gridRow.Cells[cutoffKey].Appearance.BackColor = Color.LightGray;
+                        gridRow.Cells[cutoffKey].Appearance.BackGradientStyle = Infragistics.Win.GradientStyle.None;
                     }
                 }
             }
         }
-        private Decimal ParseCutoffValue(string p)
+        private Decimal ParseCutoffValue(string cutoffText)
         {
             // Strip the parentheses before parsing. NumberStyles.Any allows them, so "(30.5)"
             // would otherwise read as -30.5, and no score of zero or more could ever be at or
             // below that.
-            string v = p.Replace("(", "").Replace(")", "");
+            string value = cutoffText.Replace("(", "").Replace(")", "");
 
             // A fixed "." separator makes parsing ignore the workstation culture;
             // NumberDecimalDigits only affects formatting. Blank or non-numeric text throws
@@ -535,7 +535,7 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
             nf.NumberDecimalDigits = 2;
             nf.NumberDecimalSeparator = ".";
 
-            return Decimal.Parse(v, NumberStyles.Any, nf);
+            return Decimal.Parse(value, NumberStyles.Any, nf);
         }
         public decimal ParseValidValue(string aString)
         {
@@ -787,10 +787,10 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
             {
                 this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 
-                AsqQuestionairePdfGenerator temp = new AsqQuestionairePdfGenerator();
-                temp.AsqProfile = this.Asq;
+                AsqQuestionairePdfGenerator generator = new AsqQuestionairePdfGenerator();
+                generator.AsqProfile = this.Asq;
 
-                this.OpenPdfGenerator(temp);
+                this.OpenPdfGenerator(generator);
             }
             finally
             {
@@ -806,24 +806,24 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
             {
                 if (aPdf.Print() == true)
                 {
-                    Process scanner = new Process();
+                    Process viewer = new Process();
                     // The file path is passed as the command, so the shell opens it in the
                     // associated viewer. This relies on UseShellExecute defaulting to true on .NET
                     // Framework.
-                    ProcessStartInfo scannerStart = new ProcessStartInfo(aPdf.Outfile);
-                    scannerStart.Verb = "Open";
-                    scanner.StartInfo = scannerStart;
+                    ProcessStartInfo viewerStartInfo = new ProcessStartInfo(aPdf.Outfile);
+                    viewerStartInfo.Verb = "Open";
+                    viewer.StartInfo = viewerStartInfo;
 
                     try
                     {
-                        scanner.Start();
+                        viewer.Start();
                     }
                     catch (Win32Exception)
                     {
                         // No program opens PDFs here (Mono without a viewer); the file is written.
                         Console.Error.WriteLine("No PDF viewer to open " + aPdf.Outfile);
                     }
-                    scanner.Dispose();
+                    viewer.Dispose();
                 }
                 else
                 {
@@ -848,11 +848,11 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
                 // catch below reports it.
                 if (this.Asq.LoadInterventionFormFileName().Length > 5)
                 {
-                    AsqActivitiesPdfGenerator temp = new AsqActivitiesPdfGenerator();
+                    AsqActivitiesPdfGenerator generator = new AsqActivitiesPdfGenerator();
 
-                    temp.AsqProfile = this.Asq;
+                    generator.AsqProfile = this.Asq;
 
-                    this.OpenPdfGenerator(temp);
+                    this.OpenPdfGenerator(generator);
                 }
                 else
                 {
