@@ -121,9 +121,9 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
         }
 
         // Note: This pops up a dialog to inform user of bad data 
-        public bool PromptBadValue(decimal anInteger) {
+        public bool PromptBadValue(decimal aValue) {
             
-            if (anInteger == -2) { 
+            if (aValue == -2) { 
                  
                 MessageBox.Show(this, "Score values must be blank or can only have up to 2 decimals", "Invalid Data", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return true;
@@ -157,12 +157,12 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
             if (e.Cell.Column.Key.Equals("ASQ FORM(MOS)")) { return; }
             
             string oldText = e.Cell.Text; 
-            decimal anInteger = ParseValidValue(oldText);
+            decimal aValue = ParseValidValue(oldText);
             
             
             // Five characters of valid text, such as "45.00", counts as a finished entry and moves
             // on to the next cell.
-            if ((oldText.Length == 5) && (anInteger >= -1) ) {
+            if ((oldText.Length == 5) && (aValue >= -1) ) {
                
                 // move to next column
                 if (e.Cell.Column.Key.Equals("SOCIAL")) {
@@ -537,10 +537,10 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
 
                     //split filemanString on "~" and target piece and replace. 
                     string[] asqPartsArray = Profile.TxString.Split('~');
-                    string bmxieniVal = NewScoresRow["BMXIEN"].ToString();
-                    string userdSub = asqPartsArray[2].Trim().ToString();
-                    string dateIen = asqPartsArray[3].Trim().ToString();
-                    Profile.TxString = "~" + bmxieniVal + "~" + userdSub + "~" + dateIen;
+                    string bmxIen = NewScoresRow["BMXIEN"].ToString();
+                    string activeRowIen = asqPartsArray[2].Trim().ToString();
+                    string rowType = asqPartsArray[3].Trim().ToString();
+                    Profile.TxString = "~" + bmxIen + "~" + activeRowIen + "~" + rowType;
 
                     }
                 }
@@ -579,8 +579,8 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
             Profile.Context.Visit.Create();
             
             if (Profile.Context.Visit.IsStub == true) {
-                bool VisitCreatedOk = Profile.Context.Visit.Create();
-                if (VisitCreatedOk == false) { return false; }
+                bool visitCreatedOk = Profile.Context.Visit.Create();
+                if (visitCreatedOk == false) { return false; }
                 }
 
             // update to the new scores row to have all the same input values 
