@@ -232,7 +232,7 @@ namespace GalvoZa.Xo.Components.ASQ
             // the indicator: "1002" and "1003" take the IEN from field 2, "1004" from field 1, and
             // anything else clears it.
             string[] fields = TxString.Split('~');
-            TxRecordIndicator = fields[3].Trim().ToString();
+            TxRecordIndicator = fields[3].Trim();
             switch (TxRecordIndicator)
             {
                 case "1002":
@@ -264,7 +264,7 @@ namespace GalvoZa.Xo.Components.ASQ
                 string[] fields = TxString.Split('~');
                 // Reading this property also overwrites TxRecordIndicator, the same side effect as
                 // UpdateActiveRowIEN, but ActiveRowIEN is left alone.
-                TxRecordIndicator = fields[3].Trim().ToString();
+                TxRecordIndicator = fields[3].Trim();
                 switch (TxRecordIndicator)
                 {
                     case "1002":

@@ -533,13 +533,13 @@ namespace GalvoZa.Xo.Components.ASQ.Forms
                     NewScoresRow[ascoreItem] = aVal.Length == 0 ? "@" : aVal;
                     }
                 else if (Profile.Context.Visit.Ien != null) {
-                    NewScoresRow[ascoreItem] = aVal == "0" ? Profile.Context.Visit.Ien.ToString() : aVal;
+                    NewScoresRow[ascoreItem] = aVal == "0" ? Profile.Context.Visit.Ien : aVal;
 
                     //split filemanString on "~" and target piece and replace. 
                     string[] asqPartsArray = Profile.TxString.Split('~');
                     string bmxIen = NewScoresRow["BMXIEN"].ToString();
-                    string activeRowIen = asqPartsArray[2].Trim().ToString();
-                    string rowType = asqPartsArray[3].Trim().ToString();
+                    string activeRowIen = asqPartsArray[2].Trim();
+                    string rowType = asqPartsArray[3].Trim();
                     Profile.TxString = "~" + bmxIen + "~" + activeRowIen + "~" + rowType;
 
                     }
