@@ -34,8 +34,8 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
         // use it on.
         public void WriteASQVersion(XGraphics gfx)
         {
-            _drawCentered(gfx, DOC_TITLE, _fontVersion14, 36);
-            _drawCentered(gfx, DOC_TITLE_SUB, _fontVersion12, (36 * 1.3));
+            _drawCentered(gfx, DOC_TITLE, _fontVersion14, HALF_INCH);
+            _drawCentered(gfx, DOC_TITLE_SUB, _fontVersion12, (HALF_INCH * 1.3));
         }
 
 
@@ -60,7 +60,7 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
             // Always 20 points per row for a non-empty list, e.g. 7 * 20 / 7 = 20. "Date of test"
             // is left blank for writing by hand.
             int spacing = ((labels.Count * 20) / labels.Count);
-            var labelToValueSpacing = 4 * 36d;
+            var labelToValueSpacing = 4 * HALF_INCH;
             for (int i = 0; i < labels.Count; i++)
             {
                 var pair = labels[i];
@@ -76,7 +76,7 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
             string monthTitle = aSession.Month + " Months";
 
             // y = 36 * 4.5 = 162 points, two and a quarter inches down.
-            _drawCentered(gfx, monthTitle, _fontAgeHeader48, (36 * 4.5));
+            _drawCentered(gfx, monthTitle, _fontAgeHeader48, (HALF_INCH * 4.5));
         }
 
         // Your XGraphics instance MUST be one created from the page you want to
@@ -85,7 +85,7 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
         {
             string header = "Child: " + profile.PatientName + "       Chart: " + profile.Chart + "       Date of test:  " + DateTime.Now.ToShortDateString();
 
-            _drawCentered(gfx, header, _fontBanner10, (36d * .8));
+            _drawCentered(gfx, header, _fontBanner10, (HALF_INCH * .8));
         }
 
         // Your XGraphics instance MUST be one created from the page you want to
@@ -100,20 +100,20 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
             }
             else if (current > 2 && (current != total)) // .Xo report page and activity response page
             {
-                gfx.DrawRectangle(XBrushes.White, 7.4 * INCH, HALF_INCH * .5, 1.5 * INCH, 36d * .9);
+                gfx.DrawRectangle(XBrushes.White, 7.4 * INCH, HALF_INCH * .5, 1.5 * INCH, HALF_INCH * .9);
             }
 
             // The number is right-aligned at 576 points across and 774 down. Page 2 and the middle
             // pages first get a white box over the template area. Page 1 and the last page get
             // none.
-            gfx.DrawString(String.Format("{0} of {1}", current, total), _fontPageNumber, _black, (8 * 72), 774, XStringFormats.CenterRight);
+            gfx.DrawString(String.Format("{0} of {1}", current, total), _fontPageNumber, _black, (8 * INCH), 774, XStringFormats.CenterRight);
         }
         // Your XGraphics instance MUST be one created from the page you want to
         // use it on.
         public void WriteParentTable(XGraphics gfx, AsqProfile profile)
         {
             // LEFT is 72 + 18 = 90 points, level with the child table. y starts at 446.4.
-            const double LEFT = INCH + (36 * 0.5);
+            const double LEFT = INCH + (HALF_INCH * 0.5);
             const double DATA_SPACING = 40;
             const double LABEL_AND_DATA_SPACING = 17;
             double y = 62 * 7.2;//447
