@@ -71,9 +71,9 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
 
         // Your XGraphics instance MUST be one created from the page you want to
         // use it on.
-        public void WriteMonthTitle(XGraphics gfx, AsqProfile aSession)
+        public void WriteMonthTitle(XGraphics gfx, AsqProfile profile)
         {
-            string monthTitle = aSession.Month + " Months";
+            string monthTitle = profile.Month + " Months";
 
             // y = 36 * 4.5 = 162 points, two and a quarter inches down.
             _drawCentered(gfx, monthTitle, _fontAgeHeader48, (HALF_INCH * 4.5));
@@ -159,10 +159,10 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
                                 // first page. A 6-page template yields 6 pages numbered 1 to 6.
                                 for (int i = 1; i < pageMonthDoc.PageCount; i++)
                                 {
-                                    using (var _xgfx_ = XGraphics.FromPdfPage(resultDoc.AddPage(pageMonthDoc.Pages[i])))
+                                    using (var pageGfx = XGraphics.FromPdfPage(resultDoc.AddPage(pageMonthDoc.Pages[i])))
                                     {
-                                        WritePageBanner(_xgfx_, profile);
-                                        WritePageNumber(_xgfx_, i + 1, pageMonthDoc.PageCount);
+                                        WritePageBanner(pageGfx, profile);
+                                        WritePageNumber(pageGfx, i + 1, pageMonthDoc.PageCount);
                                     }
                                 }
 
