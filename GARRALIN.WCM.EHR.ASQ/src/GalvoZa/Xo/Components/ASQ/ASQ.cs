@@ -560,12 +560,12 @@ namespace GalvoZa.Xo.Components.ASQ
                 // the user's DUZ, and any exception yields false.
                 RemoteSession.SaveChanges(ScoreTable);
 
-                string fireman = RemoteSession.TransmitRPC("VEN ASQ FLUSH",
+                string result = RemoteSession.TransmitRPC("VEN ASQ FLUSH",
                                                             TxString + "~"
                                                             + RemoteSession.User.Duz,
                                                            "VEN RPC");
 
-                return ("OK".Equals(fireman));
+                return ("OK".Equals(result));
 
             }
             catch (Exception)
@@ -585,12 +585,12 @@ namespace GalvoZa.Xo.Components.ASQ
                 }
                 RemoteSession.SaveChanges(ScoreTable);
 
-                string fireman = RemoteSession.TransmitRPC("VEN ASQ FLUSH HX RESULTS",
+                string result = RemoteSession.TransmitRPC("VEN ASQ FLUSH HX RESULTS",
                                                             TxString + "~"
                                                             + RemoteSession.User.Duz,
                                                            "VEN RPC");
 
-                return ("OK".Equals(fireman));
+                return ("OK".Equals(result));
 
             }
             catch (Exception)
