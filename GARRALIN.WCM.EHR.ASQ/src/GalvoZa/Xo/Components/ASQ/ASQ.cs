@@ -199,7 +199,7 @@ namespace GalvoZa.Xo.Components.ASQ
                 return;
             }
             string[] positions = TxString.Split('~');
-            TxRecordIndicator = positions[3].Trim().ToString();
+            TxRecordIndicator = positions[3].Trim();
             switch (TxRecordIndicator)
             {
                 case ("1002"):
@@ -229,7 +229,7 @@ namespace GalvoZa.Xo.Components.ASQ
                 string[] positions = TxString.Split('~');
                 // Reading HasActiveRow overwrites TxRecordIndicator as a side effect, which
                 // changes what AreResultsAvailable sees afterwards.
-                TxRecordIndicator = positions[3].Trim().ToString();
+                TxRecordIndicator = positions[3].Trim();
                 switch (TxRecordIndicator)
                 {
                     case ("1002"):
