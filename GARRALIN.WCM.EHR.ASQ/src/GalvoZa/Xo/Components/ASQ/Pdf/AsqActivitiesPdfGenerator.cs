@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using System.IO;
-using PdfSharpWC.Pdf;
-using PdfSharpWC.Pdf.IO;
-using PdfSharpWC.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using PdfSharp.Drawing;
 
 using GalvoZa.Xo.Components.ASQ;
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.IO;
-using PdfSharpWC.Pdf;
-using PdfSharpWC.Pdf.IO;
-using PdfSharpWC.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using PdfSharp.Drawing;
 
 using GalvoZa.Xo.Components.ASQ;
 
