@@ -51,21 +51,21 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
                             PdfPage inPage = inDoc.Pages[0];
                             PdfPage outPage = outDoc.Pages.Add(inPage);
 
-                            XGraphics ingfx;
+                            XGraphics gfx;
 
-                            ingfx = XGraphics.FromPdfPage(outPage);
+                            gfx = XGraphics.FromPdfPage(outPage);
 
                             // Next must rotate for that Landscape!
                             // see http://www.pdfsharp.net/wiki/PDFsharpSamples.ashx#RotateText_sample
-                            ingfx.RotateAtTransform(-90, new XPoint(outPage.Height / 2, outPage.Width / 2));
+                            gfx.RotateAtTransform(-90, new XPoint(outPage.Height / 2, outPage.Width / 2));
 
-                            ingfx.TranslateTransform(0, (outPage.Width - outPage.Height) / 2);
+                            gfx.TranslateTransform(0, (outPage.Width - outPage.Height) / 2);
 
-                            WritePageBanner(ingfx, profile);
+                            WritePageBanner(gfx, profile);
                             outPage.Rotate = 0; // after write the page is in portrait view again.
 
                             // The page content is finished before the document is closed.
-                            ingfx.Dispose();
+                            gfx.Dispose();
                             outDoc.Close();
 
                             return true;

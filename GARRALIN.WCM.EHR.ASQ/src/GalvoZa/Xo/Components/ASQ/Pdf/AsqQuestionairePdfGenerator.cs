@@ -93,19 +93,19 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
             // row lands at y 390.
             XPoint drawPoint = new XPoint(90, 270);
             int row_height = 20;
-            double perpendicular_col_1 = 144;
+            double labelToValueSpacing = 144;
             for (int i = 0; i < dataFields.Count; i++)
             {
                 Tuple<string, string> cell = dataFields[i];
                 gfx.DrawString(cell.Item1, _fontTableLabel10, _black, drawPoint.X, drawPoint.Y + (row_height * i));
-                gfx.DrawString(cell.Item2, _fontTableData11, _black, drawPoint.X + perpendicular_col_1, drawPoint.Y + (row_height * i));
+                gfx.DrawString(cell.Item2, _fontTableData11, _black, drawPoint.X + labelToValueSpacing, drawPoint.Y + (row_height * i));
             }
         }
 
-        public void WriteMonthTitle(XGraphics gfx, AsqProfile aSession)
+        public void WriteMonthTitle(XGraphics gfx, AsqProfile profile)
         {
-            string MonthTitle = aSession.Month + " Months";
-            _drawCentered(gfx, MonthTitle, _fontAgeHeader48, 162);
+            string monthTitle = profile.Month + " Months";
+            _drawCentered(gfx, monthTitle, _fontAgeHeader48, 162);
         }
 
         /// <summary>
@@ -113,11 +113,11 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
         /// </summary>
         public void WritePageBanner(XGraphics gfx, AsqProfile profile)
         {
-            string DemographicInfo = "Child: " + profile.PatientName
+            string demographicInfo = "Child: " + profile.PatientName
                 + "       Chart: " + profile.Chart
                 + "       Date of test:  " + DateTime.Now.ToShortDateString();
 
-            _drawCentered(gfx, DemographicInfo, _fontBanner10, 28.8);
+            _drawCentered(gfx, demographicInfo, _fontBanner10, 28.8);
         }
 
         public void WritePageNumber(XGraphics gfx, int current, int total)
@@ -138,22 +138,22 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
 
         public void WriteParentTable(XGraphics gfx, AsqProfile profile)
         {
-            double perpendicularColumn = 90;
+            double left = 90;
             double parentInfoRowHeight = 40;
-            double caption2Line = 17;
+            double labelAndDataSpacing = 17;
             // Rows are 40 apart starting at 446.4, and each value is drawn 17 below its label.
             double parentY = 446.4;
 
             gfx.DrawString("Person filling out this Questionnaire/relationship to the child:",
-                _fontTableLabel10, _black, perpendicularColumn, parentY);
+                _fontTableLabel10, _black, left, parentY);
 
             parentY += parentInfoRowHeight;
-            gfx.DrawString("Home phone:", _fontTableLabel10, _black, perpendicularColumn, parentY);
-            gfx.DrawString(profile.Phone, _fontTableData11, _black, perpendicularColumn, parentY + caption2Line);
+            gfx.DrawString("Home phone:", _fontTableLabel10, _black, left, parentY);
+            gfx.DrawString(profile.Phone, _fontTableData11, _black, left, parentY + labelAndDataSpacing);
 
             parentY += parentInfoRowHeight;
-            gfx.DrawString("Mailing Address:", _fontTableLabel10, _black, perpendicularColumn, parentY);
-            gfx.DrawString(profile.MailingAddress(), _fontTableData11, _black, perpendicularColumn, parentY + caption2Line);
+            gfx.DrawString("Mailing Address:", _fontTableLabel10, _black, left, parentY);
+            gfx.DrawString(profile.MailingAddress(), _fontTableData11, _black, left, parentY + labelAndDataSpacing);
         }
  
         /// <summary>
@@ -211,10 +211,10 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
         void _drawCentered(XGraphics gfx, string text, XFont font, double y)
         {
             XSize size = gfx.MeasureString(text, font);
-            double x = size.Width;
+            double textWidth = size.Width;
             // x = (page width − text width) / 2, so 200-wide text on a 612-wide page starts at
             // 206. y is the baseline.
-            double startX = (gfx.PageSize.Width - x) / 2;
+            double startX = (gfx.PageSize.Width - textWidth) / 2;
             gfx.DrawString(text, font, _black, startX, y);
         }
         #endregion
