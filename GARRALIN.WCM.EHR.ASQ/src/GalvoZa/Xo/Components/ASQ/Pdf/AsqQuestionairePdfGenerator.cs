@@ -70,7 +70,7 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
         public void WriteASQVersion(XGraphics gfx)
         {
             
-            _drawCentered(gfx, DOC_TITLE, _fontVersion14, 36);
+            _drawCentered(gfx, DOC_TITLE, _fontVersion14, HALF_INCH);
             _drawCentered(gfx, DOC_TITLE_SUB, _fontVersion12, 46.8);
         }
 
@@ -126,11 +126,11 @@ namespace GalvoZa.Xo.Components.ASQ.Pdf
             // the top-right on middle pages. Page 1 and the last page are left unchanged.
             if (current == 2)
             {
-                gfx.DrawRectangle(XBrushes.White, 504, 720, 108, 72);
+                gfx.DrawRectangle(XBrushes.White, 504, 720, INCH_AND_HALF, INCH);
             }
             else if ((current > 2) && (current != total))
             {
-                gfx.DrawRectangle(XBrushes.White, 532.8, 18, 108, 32.4);
+                gfx.DrawRectangle(XBrushes.White, 532.8, 18, INCH_AND_HALF, 32.4);
             }
             // Right-aligned at x 576, for example "3 of 8".
             gfx.DrawString(String.Format("{0} of {1}", current, total), _fontPageNumber, _black, 576, 774, XStringFormats.CenterRight);
