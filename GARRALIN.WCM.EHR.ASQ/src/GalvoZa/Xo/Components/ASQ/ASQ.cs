@@ -199,7 +199,7 @@ namespace GalvoZa.Xo.Components.ASQ
                 return;
             }
             string[] positions = TxString.Split('~');
-            TxRecordIndicator = positions[3].Trim().ToString();
+            TxRecordIndicator = positions[3].Trim();
             switch (TxRecordIndicator)
             {
                 case ("1002"):
@@ -229,7 +229,7 @@ namespace GalvoZa.Xo.Components.ASQ
                 string[] positions = TxString.Split('~');
                 // Reading HasActiveRow overwrites TxRecordIndicator as a side effect, which
                 // changes what AreResultsAvailable sees afterwards.
-                TxRecordIndicator = positions[3].Trim().ToString();
+                TxRecordIndicator = positions[3].Trim();
                 switch (TxRecordIndicator)
                 {
                     case ("1002"):
@@ -560,12 +560,12 @@ namespace GalvoZa.Xo.Components.ASQ
                 // the user's DUZ, and any exception yields false.
                 RemoteSession.SaveChanges(ScoreTable);
 
-                string fireman = RemoteSession.TransmitRPC("VEN ASQ FLUSH",
+                string result = RemoteSession.TransmitRPC("VEN ASQ FLUSH",
                                                             TxString + "~"
                                                             + RemoteSession.User.Duz,
                                                            "VEN RPC");
 
-                return ("OK".Equals(fireman));
+                return ("OK".Equals(result));
 
             }
             catch (Exception)
@@ -585,12 +585,12 @@ namespace GalvoZa.Xo.Components.ASQ
                 }
                 RemoteSession.SaveChanges(ScoreTable);
 
-                string fireman = RemoteSession.TransmitRPC("VEN ASQ FLUSH HX RESULTS",
+                string result = RemoteSession.TransmitRPC("VEN ASQ FLUSH HX RESULTS",
                                                             TxString + "~"
                                                             + RemoteSession.User.Duz,
                                                            "VEN RPC");
 
-                return ("OK".Equals(fireman));
+                return ("OK".Equals(result));
 
             }
             catch (Exception)
